@@ -77,7 +77,7 @@ public class OutlinePanel : MonoBehaviour
         title.gameObject.SetActive(true);
         mark.enabled = false;
 
-        if (Manager.instace.languageType == Manager.LanguageType.ZH_CN)
+        if (Manager.instace.languageType == Manager.LanguageType.Chinese)
         {
             titleText.fontSize = cancelBtnText.fontSize = adsBtnText.fontSize = desText.fontSize = 50;
         }
