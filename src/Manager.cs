@@ -90,6 +90,8 @@ public class Manager : MonoBehaviour {
     int lastBgm = -1;
     bool firstFrameEnd;
     public System.DateTime urlTime;
+    // The time server both GetTime methods ask; a scene can point it elsewhere.
+    public string timeUrl = "http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=2";
 
     void Awake()
     {
@@ -634,7 +636,7 @@ public class Manager : MonoBehaviour {
     /// </summary>
     public IEnumerator GetTime()
     {
-        WWW www = new WWW("http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=2");
+        WWW www = new WWW(timeUrl);
         yield return www;
         // An empty reply sets urlTime to DateTime.MinValue.
         if (www.text.Equals(string.Empty) || www.text.Trim().Equals(string.Empty))
@@ -653,7 +655,7 @@ public class Manager : MonoBehaviour {
     /// </summary>
     public IEnumerator GetTime(System.Action action)
     {
-        WWW www = new WWW("http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=2");
+        WWW www = new WWW(timeUrl);
         yield return www;
         if (www.text.Equals(string.Empty) || www.text.Trim().Equals(string.Empty))
             urlTime = System.DateTime.MinValue;

@@ -57,12 +57,12 @@ public class Yomob : MonoBehaviour
         //广告加载成功回调
         Together.TGSDK.VideoAdLoadedCallback = ret =>
         {
-            // The outline panel hears only the first load after Init. The gem panel state
-            // refreshes on every load.
+            // The outline panel hears only the first load after Init, and only while it is open
+            // (its Awake has run). The gem panel state refreshes on every load.
             if(!adsLoadSuccess)
             {
                 adsLoadSuccess = true;
-                outlinePanel.AdLoadSucceed();
+                if (outlinePanel.gameObject.activeSelf) outlinePanel.AdLoadSucceed();
             }
             Manager.instace.gemPanel.SetAdsState();
         };
