@@ -16,6 +16,7 @@ public class BuyPanel : MonoBehaviour
         for (int i = 0; i < Manager.instace.soldierBaseValue.Length; i++)
         {
             SoldierItem soldierItem = (Instantiate(obj_soldierItem, content) as GameObject).GetComponent<SoldierItem>();
+            soldierItem.name = "soldierItem_" + i;
             soldierItem.SetInfo(i);
             soldierItemList.Add(soldierItem);
         }
