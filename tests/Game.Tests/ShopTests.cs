@@ -39,6 +39,7 @@ namespace Game.Tests
 
                 s.Run("wait 2");
                 Assert.True(game.soldierInfoItemList.All(i => i.totalDamage > 0));
+                Assert.False(s.Find(RedPoint).activeSelf);
                 long gold = game.Gold;
                 var s2 = s.Relaunch();
                 Assert.Equal(new[] { 0, 1, 2 }, BattleIds(s2));
@@ -74,6 +75,8 @@ namespace Game.Tests
                 Assert.DoesNotContain(game.soldierInfoItemList, i => i.soldier.id == 4);
 
                 game.Gem = 50;
+                s.Run("wait 1.1");
+                Assert.True(s.Find(RedPoint).activeSelf);
                 s.Run(buy);
                 Assert.Equal(0, game.Gem);
                 Assert.Equal(1, PlayerPrefs.GetInt("soldier_4"));
