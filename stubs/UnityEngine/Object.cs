@@ -251,9 +251,12 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return parentValue == null ? localEulerAnglesValue : parentValue.eulerAngles + localEulerAnglesValue; }
+            get { var e = parentValue == null ? localEulerAnglesValue : parentValue.eulerAngles + localEulerAnglesValue; return new Vector3(Wrap(e.x), Wrap(e.y), Wrap(e.z)); }
             set { localEulerAnglesValue = parentValue == null ? value : value - parentValue.eulerAngles; }
         }
+
+        /// <summary>An angle read back in 0..360, as Unity reads euler angles.</summary>
+        static float Wrap(float a) { a %= 360f; return a < 0 ? a + 360f : a; }
 
         public Vector3 localEulerAngles
         {
