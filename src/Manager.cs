@@ -401,7 +401,7 @@ public class Manager : MonoBehaviour {
         }
     }
 
-    void LoadData()
+    public void LoadData()
     {
         // Row 0 of each data file is a header, so the parsed arrays have one entry fewer than the
         // file has lines.

@@ -180,6 +180,7 @@ public class SetPanel : MonoBehaviour {
             eImage.SetNativeSize();
         }
 
+        Manager.instace.LoadData();
         // Re-runs OnEnable so every label is redrawn in the newly chosen language.
         OnEnable();
     }
