@@ -69,7 +69,7 @@ public class RatePanel : MonoBehaviour {
             // taptap
             url = "https://www.taptap.com/app/YOUR_TAPTAP_APP_ID";
 
-        } else if (um.channel == Channel.TapTap) {
+        } else if (um.channel == Channel.AppStore) {
             // apple
             url = "itms-apps://itunes.apple.com/cn/app/idYOUR_APPSTORE_APP_ID";
         }
