@@ -135,15 +135,15 @@ public class Boss : MonoBehaviour
         bossImage.SetNativeSize();
         var bossInfoArray = Manager.instace.bossData[bossID + 1];
         var bossInfoString = bossInfoArray.Split(',');
-        // Row format: "hp,race|race..,value|value..". The race and value lists must be the same
-        // length, or the loop throws.
+        // Row format: "hp,race|race..,value|value..". A boss resisting all six plain races
+        // carries a seventh value, the resistance that ResistanceIndex gives combined races.
         var bossResistanceRaceString = bossInfoString[1].Split('|');
         var bossResistanceValueString = bossInfoString[2].Split('|');
         resistanceRace.Clear();
         resistanceValue.Clear();
-        for (sbyte j = 0; j < bossResistanceRaceString.Length; j++)
+        for (sbyte j = 0; j < bossResistanceValueString.Length; j++)
         {
-            resistanceRace.Add((Race)int.Parse(bossResistanceRaceString[j]));
+            if (j < bossResistanceRaceString.Length) resistanceRace.Add((Race)int.Parse(bossResistanceRaceString[j]));
             resistanceValue.Add(float.Parse(bossResistanceValueString[j]));
         }
 
