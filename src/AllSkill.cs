@@ -1336,13 +1336,13 @@ public class AllSkill : MonoBehaviour {
         int skillID = 61;
         if (Manager.instace.skillDes[skillID].openLv > soldierInfoItem.soldier.lv) return;
         if (Random.Range(0, 100) >= 1) return;
-        // Boss ID "0" has no row in bossData, so the skill does nothing against it.
+        // Boss 0 has no earlier boss, so the skill does nothing against it.
         if (Manager.instace.boss.bossID == "0") return;
-        // bossData is indexed by boss ID minus one, and the first comma-separated field is parsed
-        // as a number. The damage is 1% of that field: a field of 5,000,000 gives 50,000. It is
+        // Row id+1 of bossData holds boss id, so row bossID holds the previous boss, whose max HP
+        // is the first comma-separated field. The damage is 1% of it: 5,000,000 gives 50,000. It is
         // written straight to Hp, so resistance and Damaged are skipped and gold and totalDamage
         // are updated here instead.
-        long damage = (long)(long.Parse(Manager.instace.bossData[int.Parse(Manager.instace.boss.bossID) - 1].Split(',')[0]) * 0.01f);
+        long damage = (long)(long.Parse(Manager.instace.bossData[int.Parse(Manager.instace.boss.bossID)].Split(',')[0]) * 0.01f);
         Manager.instace.boss.Hp -= damage;
         Manager.instace.Gold += (long)(soldierInfoItem.GoldRate * damage);
         soldierInfoItem.totalDamage += damage;
