@@ -202,7 +202,9 @@ public class Transmigration : MonoBehaviour
 
         PlayerPrefs.SetFloat("giftGoldRate", giftGoldRate);
 
-        // Reloads Manager state from the rewritten prefs before the scene reload.
+        // Writes the starting progress before the scene reload; boss 0's HP comes from the boss
+        // file of the new rebirth count, the file Manager.Awake loads next.
+        Manager.instace.bossData = (Resources.Load("Data/boss_" + Math.Min(transmigration, 4), typeof(TextAsset)) as TextAsset).ToString().Split('\n');
         Manager.instace.DataSet();
     }
 
