@@ -233,27 +233,24 @@ namespace Stubs
         /// returns how many handlers, or -1 when the object is not active.</summary>
         public static int PointerDown(GameObject go)
         {
-            if (!go.activeInHierarchy) return -1;
-            int n = 0;
-            foreach (var c in go.components.ToArray())
-            {
-                if (c.destroyed || !(c is IPointerDownHandler h) || (c is Behaviour bh && !bh.enabled)) continue;
-                n++;
-                Guard(() => h.OnPointerDown(new PointerEventData()));
-            }
-            return n;
+            return Pointer<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData()));
         }
 
         /// <summary>As PointerDown, for OnPointerUp.</summary>
         public static int PointerUp(GameObject go)
         {
+            return Pointer<IPointerUpHandler>(go, h => h.OnPointerUp(new PointerEventData()));
+        }
+
+        static int Pointer<T>(GameObject go, Action<T> call) where T : class
+        {
             if (!go.activeInHierarchy) return -1;
             int n = 0;
             foreach (var c in go.components.ToArray())
             {
-                if (c.destroyed || !(c is IPointerUpHandler h) || (c is Behaviour bh && !bh.enabled)) continue;
+                if (c.destroyed || !(c is T h) || (c is Behaviour bh && !bh.enabled)) continue;
                 n++;
-                Guard(() => h.OnPointerUp(new PointerEventData()));
+                Guard(() => call(h));
             }
             return n;
         }

@@ -92,25 +92,22 @@ namespace DG.Tweening
         /// <summary>Puts the tweens of the component, its transform or game object back at their start and pauses them.</summary>
         public static int DORewind(this Component target, bool includeDelay = true)
         {
-            int count = 0;
-            foreach (Tween tween in TweenManager.Of(target))
-            {
-                tween.backwards = false;
-                tween.playing = false;
-                tween.Goto(0f);
-                count++;
-            }
-            return count;
+            return BackToStart(target, false);
         }
 
         /// <summary>Plays the tweens of the component, its transform or game object again from their start.</summary>
         public static int DORestart(this Component target)
         {
+            return BackToStart(target, true);
+        }
+
+        static int BackToStart(Component target, bool play)
+        {
             int count = 0;
             foreach (Tween tween in TweenManager.Of(target))
             {
                 tween.backwards = false;
-                tween.playing = true;
+                tween.playing = play;
                 tween.Goto(0f);
                 count++;
             }
