@@ -12,6 +12,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -188,20 +189,22 @@ namespace Stubs
             return frames;
         }
 
-        /// <summary>An object by its path from a root ("Canvas/operatePanel/bottomBar"); inactive ones too.</summary>
+        /// <summary>An object by its path from a root ("Canvas/operatePanel/bottomBar"); inactive ones
+        /// too. A segment "name[N]" is the N-th (from 0) object of that name, a plain name the first.</summary>
         public static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (var r in roots)
+            GameObject go = null;
+            foreach (var part in path.Split('/'))
             {
-                if (r.destroyed || r.name != first) continue;
-                if (slash < 0) return r;
-                var t = r.transform.Find(path.Substring(slash + 1));
-                if (t != null && !t.go.destroyed) return t.go;
+                string name = part;
+                int n = 0, open = part.LastIndexOf('[');
+                if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out n)) name = part.Substring(0, open);
+                var level = go == null ? roots : go.transform.children.ConvertAll(c => c.go);
+                go = level.FindAll(g => !g.destroyed && g.name == name).ElementAtOrDefault(n);
+                if (go == null) return null;
             }
-            return null;
+            return go;
         }
 
         /// <summary>Mouse button 0 goes down during the next frame.</summary>

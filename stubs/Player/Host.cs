@@ -1,6 +1,7 @@
 // The player's command interpreter, the engine's part of a play session: it loads the first
 // scene and turns each command line into input and frames. Program and the tests both drive the
-// game through it. Commands (PATH is an object's path from its scene root):
+// game through it. Commands (PATH is an object's path from its scene root; a segment name[N] is
+// the N-th, from 0, of the objects of that name there):
 //   click PATH        the object's Button.onClick, if it is active and interactable; mouse button
 //                     0 is down during the next frame; then runs one frame
 //   press PATH        pointer-down handlers and EventTrigger entries; mouse button 0 down; a frame

@@ -21,11 +21,10 @@ namespace Game.Tests
             return BattleTests.Seeded("boss_0=s:900000000000000 " + prefs);
         }
 
-        /// <summary>Taps the card of this soldier (the cards share one name, so it is renamed).</summary>
+        /// <summary>Taps the card of this soldier (the cards share one name, so it is reached by [N]).</summary>
         static void Open(GameSession s, int index)
         {
-            GameSession.Game.soldierInfoItemList[index].gameObject.name = "card" + index;
-            s.Run("click Canvas/operatePanel/battleSoldier/content/card" + index);
+            s.Run("click Canvas/operatePanel/battleSoldier/content/soldierInfoItem(Clone)[" + GameSession.Game.soldierInfoItemList[index].transform.GetSiblingIndex() + "]");
             Assert.True(s.Find(Panel).activeSelf);
         }
 
