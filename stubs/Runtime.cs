@@ -195,7 +195,7 @@ namespace Stubs
         {
             if (string.IsNullOrEmpty(path)) return null;
             GameObject go = null;
-            foreach (var part in path.Split('/'))
+            foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
                 string name = part;
                 int n = 0, open = part.LastIndexOf('[');
