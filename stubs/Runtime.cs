@@ -109,6 +109,7 @@ namespace Stubs
             OpenedUrls.Clear();
             Log.Clear();
             SceneName = null;
+            HasQuit = false;
             var handler = Resetting;
             if (handler != null) Guard(handler);
         }
@@ -267,9 +268,15 @@ namespace Stubs
             }
         }
 
-        /// <summary>Sends OnApplicationQuit to every behaviour on an active object.</summary>
-        public static void SendQuit()
+        /// <summary>True once the application has quit (the host's quit or Application.Quit).</summary>
+        public static bool HasQuit { get; private set; }
+
+        /// <summary>Sends OnApplicationQuit to every behaviour on an active object, once; the
+        /// session is over.</summary>
+        public static void Quit()
         {
+            if (HasQuit) return;
+            HasQuit = true;
             foreach (var mb in Snapshot())
             {
                 if (!mb.destroyed && mb.awoken && mb.go.activeInHierarchy) Call(mb, "OnApplicationQuit");

@@ -12,7 +12,7 @@
 //   wait SECONDS      runs frames for that much game time
 //   show [PATH]       the active objects under PATH (or every root), indented, with each Text's text
 //   pause / resume    OnApplicationPause(true / false) to all; resume also runs a frame
-//   quit              OnApplicationQuit to all; the session ends
+//   quit              OnApplicationQuit to all; the session ends (as it does when the game quits)
 // Each command's reply says what it did, then any exception the game threw since the last reply.
 using System;
 using System.Diagnostics;
@@ -36,8 +36,8 @@ namespace Player
             this.dataDir = dataDir;
         }
 
-        /// <summary>True after quit.</summary>
-        public bool HasQuit { get; private set; }
+        /// <summary>True after quit, by the command or by the game.</summary>
+        public bool HasQuit { get { return Runtime.HasQuit; } }
 
         /// <summary>Resets the runtime, points game data at the data folder, starts the time
         /// server if it is not running and loads the first scene. Returns the reply text.</summary>
@@ -46,7 +46,6 @@ namespace Player
             Runtime.Reset();
             Runtime.PersistentDataPath = dataDir;
             reported = 0;
-            HasQuit = false;
             TimeServer.Start();
             Runtime.LoadScene(FirstScene);
             return Reply("loaded " + FirstScene);
@@ -59,6 +58,7 @@ namespace Player
             if (line.Length == 0) return "";
             var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string said;
+            bool running = !HasQuit;
             try
             {
                 said = Command(line, words);
@@ -67,6 +67,7 @@ namespace Player
             {
                 said = "bad number in: " + line;
             }
+            if (running && HasQuit && words[0] != "quit") said += "\nthe game quit";
             return Reply(said);
         }
 
@@ -155,8 +156,7 @@ namespace Player
                     Runtime.Step();
                     return "resumed";
                 case "quit":
-                    Runtime.SendQuit();
-                    HasQuit = true;
+                    Runtime.Quit();
                     return "quit";
                 default:
                     return "unknown command: " + words[0];

@@ -33,6 +33,13 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Runtime.PersistentDataPath; } }
 
+        /// <summary>Quits on the next frame: OnApplicationQuit goes to every behaviour and the
+        /// session ends.</summary>
+        public static void Quit()
+        {
+            Runtime.Later(1, Runtime.Quit);
+        }
+
         /// <summary>Records the address in Runtime.OpenedUrls; opens nothing.</summary>
         public static void OpenURL(string url)
         {

@@ -264,13 +264,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EscapeShowsTheExitPanel()
+        public void EscapeAsksToLeaveCancelStaysAndConfirmSavesAndQuits()
         {
             using (var s = GameSession.NewGame())
             {
                 Assert.False(s.Find("Canvas/exitPanel").activeSelf);
                 s.Run("key escape");
                 Assert.True(s.Find("Canvas/exitPanel").activeSelf);
+                Assert.Equal(GameSession.Game.baseLanguage[17], s.Text("Canvas/exitPanel/cancelBtn/Text"));
+                s.Run("click Canvas/exitPanel/cancelBtn");
+                Assert.False(s.Find("Canvas/exitPanel").activeSelf);
+                Assert.False(s.Host.HasQuit);
+
+                GameSession.Game.Gold = 77;
+                s.Run("key escape");
+                Assert.Contains("the game quit", s.Run("click Canvas/exitPanel/confirmBtn"));
+                Assert.True(s.Host.HasQuit);
+                Assert.Contains("gold=s:77", File.ReadAllLines(Path.Combine(s.DataDir, "PlayerPrefs.txt")));
                 s.AssertNoErrors();
             }
         }
