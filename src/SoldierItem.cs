@@ -82,6 +82,9 @@ public class SoldierItem : MonoBehaviour
         PlayerPrefs.SetInt("soldier_" + id, 1);
         Manager.instace.InsBattleSoldider(id);
         redPoint.SetActive(false);
-        Refresh();
+        for (int i = 0; i < Manager.instace.buyPanel.soldierItemList.Count; i++)
+        {
+            Manager.instace.buyPanel.soldierItemList[i].Refresh();
+        }
     }
 }

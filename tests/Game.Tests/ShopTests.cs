@@ -66,7 +66,9 @@ namespace Game.Tests
                 Assert.True(s.Find(Rows + "soldierItem_4/condition").transform.localScale.x > 1);
                 Assert.Equal(1f, game.gemText.transform.localScale.x);
 
-                PlayerPrefs.SetInt("soldier_3", 1);
+                game.Gold = 1800;
+                s.Run("click " + Rows + "soldierItem_3/buyBtn");
+                Assert.False(s.Find(Rows + "soldierItem_4/condition").activeSelf);
                 game.Gem = 49;
                 s.Run(buy);
                 Assert.Equal(49, game.Gem);
