@@ -641,7 +641,8 @@ namespace Stubs
             invokes.RemoveAll(i => ReferenceEquals(i.mb, mb) && i.method == method);
         }
 
-        /// <summary>Due Invokes are called; on an inactive object they wait until it is active again.</summary>
+        /// <summary>Due Invokes are called, on an inactive object too, as in Unity; only CancelInvoke
+        /// or destroying the behaviour ends them.</summary>
         static void RunInvokes()
         {
             foreach (var call in invokes.ToArray())
@@ -652,7 +653,7 @@ namespace Stubs
                     invokes.Remove(call);
                     continue;
                 }
-                if (time < call.due - Epsilon || !call.mb.go.activeInHierarchy) continue;
+                if (time < call.due - Epsilon) continue;
                 if (call.rate < 0) invokes.Remove(call);
                 else
                 {

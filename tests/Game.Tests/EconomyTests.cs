@@ -213,8 +213,11 @@ namespace Game.Tests
                 Click(s, Shop + "gemAds/watchBtn");
                 s.Run("wait 0.1");
                 Assert.Equal(49, G.Gem);
-                // After 20 minutes it pays again, now 10 + 40 ads, the cap.
+                // The countdown runs on while the shop is closed; after 20 minutes it pays again,
+                // now 10 + 40 ads, the cap.
+                Click(s, Bar + "battlePanelBtn");
                 s.Run("wait 1200");
+                Click(s, Bar + "gemPanelBtn");
                 Assert.Equal("冷却：00：00", s.Text(Shop + "gemAds/remainingText"));
                 Click(s, Shop + "gemAds/watchBtn");
                 s.Run("wait 0.1");
