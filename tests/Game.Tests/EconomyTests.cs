@@ -127,6 +127,7 @@ namespace Game.Tests
                 Assert.Equal(0.05f, G.crystalPanel.SpiritGiftPercent, 3);
                 Click(s, Gp + "scroll/content/gold/gift_0/addBtn");
                 Assert.Equal("金币率：100.5%", s.Text(Item + "goldRateText"));
+                Assert.StartsWith("did not click", s.Run("click " + Gp + "scroll/content/gold/gift_3/addBtn"));
 
                 // No points left: the counter pulses and nothing is raised.
                 Click(s, Gp + "scroll/content/atk/gift_0/addBtn");
