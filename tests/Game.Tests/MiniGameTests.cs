@@ -158,7 +158,7 @@ namespace Game.Tests
                 }
 
                 s.Run("press Canvas/buff/atkImage/buff_atk");
-                Assert.Equal("攻击 +200%  剩余120秒", s.Text("Canvas/buff/dialog/Text"));
+                Assert.Equal("攻击 +200%  持续120秒", s.Text("Canvas/buff/dialog/Text"));
                 s.Run("release Canvas/buff/atkImage/buff_atk");
                 Assert.False(s.Find("Canvas/buff/dialog").activeSelf);
 
