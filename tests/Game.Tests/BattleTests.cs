@@ -139,8 +139,8 @@ namespace Game.Tests
         [Fact]
         public void KillingTheLastBossLeadsThroughTheStoryToARebirth()
         {
-            // Soldier 4 was bought for 50 gems; gold and soldiers go, gems, talent points and keys stay.
-            using (var s = Seeded("boss=s:19 boss_19=s:1000000 gem=s:1000 soldier_4=i:1 gift=i:7 giftUse=i:3 CDKey=i:1"))
+            // Soldier 4 was bought for 50 gems; gold and soldiers go, gems, talent points and the ad count stay.
+            using (var s = Seeded("boss=s:19 boss_19=s:1000000 gem=s:1000 soldier_4=i:1 gift=i:7 giftUse=i:3 ads=i:12"))
             {
                 Rebirth(s);
                 var game = GameSession.Game;
@@ -148,7 +148,7 @@ namespace Game.Tests
                 Assert.Equal(250, game.curLvMax);
                 Assert.Equal(1050, game.Gem);
                 Assert.Equal(7, PlayerPrefs.GetInt("gift"));
-                Assert.Equal(1, PlayerPrefs.GetInt("CDKey"));
+                Assert.Equal(12, PlayerPrefs.GetInt("ads"));
                 Assert.Single(game.soldierInfoItemList);
                 Assert.Equal("0", game.boss.bossID);
                 // Boss 0 of the next boss file, boss_1.

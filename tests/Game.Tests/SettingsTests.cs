@@ -189,26 +189,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RedeemCodePaysOnceThenSaysUsedAndRejectsAWrongCode()
+        public void RedeemCodeRefusesAWrongCodeAndAnEmptyFieldAndPaysNothing()
         {
             using (var s = Open(GameSession.NewGame()))
             {
                 var game = GameSession.Game;
-                string[] said = new string[3];
-                string[] codes = { "YOUR_CDKEY", "YOUR_CDKEY", "NOT_A_CODE" };
-                for (int i = 0; i < 3; i++)
+                string[] said = new string[2];
+                string[] codes = { "NOT_A_CODE", "" };
+                for (int i = 0; i < 2; i++)
                 {
                     s.Run("click " + C + "CDKeyBtn");
                     s.Run("wait 0.3");
                     s.Run("type " + Set + "CDKey/input " + codes[i]);
                     s.Run("click " + Set + "CDKey/confirmBtn");
                     s.Run("wait 0.3");
-                    said[i] = s.Find(Set + "hintPage/titleText").activeSelf ? s.Text(Set + "hintPage/titleText") : s.Text(Set + "hintPage/errorText");
-                    if (i == 0) Assert.Equal("100000", s.Text(Set + "hintPage/gold/goldvalue"));
+                    said[i] = s.Find(Set + "hintPage").activeSelf ? s.Text(Set + "hintPage/errorText") : "no hint";
+                    s.Run("wait 3.5");
                 }
-                Assert.Equal(new[] { "兑换成功", "兑换码已使用过", "兑换码无效" }, said);
-                Assert.Equal(40, game.Gem);
-                Assert.InRange(game.Gold, 100000, 100500);
+                Assert.Equal(new[] { "兑换码无效", "兑换码无效" }, said);
+                Assert.Equal(0, game.Gem);
+                Assert.True(game.Gold < 100000);
+                Assert.Equal(0, PlayerPrefs.GetInt("CDKey"));
                 s.AssertNoErrors();
             }
         }
