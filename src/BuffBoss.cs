@@ -31,8 +31,6 @@ public class BuffBoss : MonoBehaviour
 
     void OnClick()
     {
-        // The button locks at once, so a second tap before the object is gone grants nothing.
-        GetComponent<Button>().interactable = false;
         Transform canvas = FindObjectOfType<Canvas>().transform;
         switch (type)
         {
