@@ -35,12 +35,11 @@ namespace Stubs
         /// <summary>Runs action during the Tick processing of the frame `frames` (at least 1) from now.</summary>
         public static void Later(int frames, Action action)
         {
-            if (action == null) return;
             later.Add(new LaterCall { frame = Frame + Math.Max(1, frames), action = action });
         }
 
         /// <summary>The Assets folder: Resources/ and Scenes/ are read from it.</summary>
-        public static string AssetsRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
+        public static string AssetsRoot { get; } = Path.Combine(AppContext.BaseDirectory, "Assets");
 
         /// <summary>Application.persistentDataPath, where PlayerPrefs.txt and screenshots go.</summary>
         public static string PersistentDataPath
@@ -60,9 +59,6 @@ namespace Stubs
 
         /// <summary>Addresses passed to Application.OpenURL.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
-
-        /// <summary>Messages passed to MonoBehaviour.print.</summary>
-        public static readonly List<string> Log = new List<string>();
 
         /// <summary>The number of the current (or last) frame.</summary>
         public static int Frame { get; private set; }
@@ -107,7 +103,6 @@ namespace Stubs
             Resources.ClearCache();
             Exceptions.Clear();
             OpenedUrls.Clear();
-            Log.Clear();
             SceneName = null;
             HasQuit = false;
             var handler = Resetting;
@@ -531,11 +526,6 @@ namespace Stubs
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             var c = new Coroutine { owner = mb, routine = routine };
-            if (routine == null)
-            {
-                c.done = true;
-                return c;
-            }
             if (mb.destroyed || !mb.go.activeInHierarchy)
             {
                 Exceptions.Add(new InvalidOperationException("Coroutine couldn't be started because the game object '" + mb.go.name + "' is inactive!"));
@@ -549,14 +539,13 @@ namespace Stubs
 
         internal static Coroutine StartCoroutine(MonoBehaviour mb, string methodName, object value)
         {
-            var m = FindMethod(mb.GetType(), methodName, 1) ?? FindMethod(mb.GetType(), methodName, 0);
+            var m = FindMethod(mb.GetType(), methodName, 1);
             if (m == null)
             {
                 Exceptions.Add(new MissingMethodException(mb.GetType().Name, methodName));
                 return new Coroutine { done = true };
             }
-            var args = m.GetParameters().Length == 1 ? new[] { value } : new object[0];
-            var routine = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null) as IEnumerator;
+            var routine = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new[] { value }, null) as IEnumerator;
             return StartCoroutine(mb, routine);
         }
 
@@ -568,40 +557,29 @@ namespace Stubs
             }
         }
 
-        /// <summary>Runs the coroutine to its next yield and notes what it waits for. A nested
-        /// routine starts at once; when a coroutine ends, the ones waiting for it go on at once.</summary>
+        /// <summary>Runs the coroutine to its next yield and notes what it waits for.</summary>
         static void Advance(Coroutine c)
         {
-            while (true)
+            bool more;
+            try
             {
-                bool more;
-                try
-                {
-                    more = c.routine.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Exceptions.Add(e);
-                    more = false;
-                }
-                if (!more || c.done)
-                {
-                    c.done = true;
-                    foreach (var waiting in coroutines.ToArray())
-                    {
-                        if (!waiting.done && ReferenceEquals(waiting.waitFor, c)) Advance(waiting);
-                    }
-                    return;
-                }
-                var y = c.routine.Current;
-                if (y is IEnumerator nested) y = StartCoroutine(c.owner, nested);
-                if (y is Coroutine inner && inner.done) continue;
-                c.waitFrame = Frame;
-                if (y is WaitForSeconds w) c.waitUntil = time + w.seconds;
-                else if (y is WaitForEndOfFrame && !inFrame) c.waitFrame = Frame + 1;
-                c.waitFor = y;
+                more = c.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Exceptions.Add(e);
+                more = false;
+            }
+            if (!more || c.done)
+            {
+                c.done = true;
                 return;
             }
+            var y = c.routine.Current;
+            c.waitFrame = Frame;
+            if (y is WaitForSeconds w) c.waitUntil = time + w.seconds;
+            else if (y is WaitForEndOfFrame && !inFrame) c.waitFrame = Frame + 1;
+            c.waitFor = y;
         }
 
         static bool Ready(Coroutine c, bool endOfFrame)
@@ -610,8 +588,6 @@ namespace Stubs
             if (y is WaitForEndOfFrame) return endOfFrame && Frame >= c.waitFrame;
             if (endOfFrame) return false;
             if (y is WaitForSeconds) return Frame > c.waitFrame && time >= c.waitUntil - Epsilon;
-            if (y is Coroutine inner) return inner.done;
-            if (y is AsyncOperation op) return op.isDone;
             if (y is WWW www)
             {
                 www.WaitDone();
@@ -709,7 +685,7 @@ namespace Stubs
             }
             else if (obj is Component c)
             {
-                if (c is Transform || !c.go.inScene) return;
+                if (!c.go.inScene) return;
                 if (c is MonoBehaviour mb)
                 {
                     StopAllCoroutines(mb);
@@ -726,7 +702,6 @@ namespace Stubs
                 RemoveRef(c.go.components, c);
                 c.destroyed = true;
             }
-            else obj.destroyed = true;
         }
 
         static void CallOnDestroy(GameObject go)
@@ -756,9 +731,7 @@ namespace Stubs
 
         internal static void DontDestroyOnLoad(Object target)
         {
-            var go = target as GameObject ?? (target as Component)?.go;
-            if (go == null || go.transform.parentValue != null) return;
-            go.dontDestroyOnLoad = true;
+            ((GameObject)target).dontDestroyOnLoad = true;
         }
 
         static IEnumerable<GameObject> AllObjects()
@@ -779,7 +752,6 @@ namespace Stubs
             foreach (var go in AllObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (go is T self) return self;
                 foreach (var c in go.components)
                 {
                     if (!c.destroyed && c is T t) return t;
@@ -810,28 +782,20 @@ namespace Stubs
 
         internal static int GetSiblingIndex(Transform t)
         {
-            if (t.parentValue != null) return IndexOfRef(t.parentValue.children, t);
-            return IndexOfRef(roots, t.go);
+            return IndexOfRef(t.parentValue.children, t);
         }
 
         internal static void SetSiblingIndex(Transform t, int index)
         {
-            if (t.parentValue != null)
-            {
-                var list = t.parentValue.children;
-                RemoveRef(list, t);
-                list.Insert(Math.Max(0, Math.Min(index, list.Count)), t);
-            }
-            else if (RemoveRef(roots, t.go))
-            {
-                roots.Insert(Math.Max(0, Math.Min(index, roots.Count)), t.go);
-            }
+            var list = t.parentValue.children;
+            RemoveRef(list, t);
+            list.Insert(Math.Max(0, Math.Min(index, list.Count)), t);
         }
 
         // ------------------------------------------------------------------ Instantiate
 
         /// <summary>
-        /// Clones the object's hierarchy with its components under parent (or as a root), copying
+        /// Clones the object's hierarchy with its components under parent, copying
         /// each component's serialized fields (public or [SerializeField]); references to objects
         /// inside the cloned hierarchy point to their clones. An active clone in the scene gets
         /// Awake and OnEnable at once. Returns the clone, or its counterpart of a component.
@@ -848,17 +812,9 @@ namespace Stubs
             {
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             }
-            if (parent != null && !parent.destroyed)
-            {
-                clone.transform.parentValue = parent;
-                parent.children.Add(clone.transform);
-                if (parent.go.inScene) AttachToScene(clone);
-            }
-            else
-            {
-                roots.Add(clone);
-                AttachToScene(clone);
-            }
+            clone.transform.parentValue = parent;
+            parent.children.Add(clone.transform);
+            if (parent.go.inScene) AttachToScene(clone);
             if (clone.activeInHierarchy) Activate(clone);
             return (T)map[original];
         }
@@ -898,7 +854,7 @@ namespace Stubs
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !Copyable(f.FieldType)) continue;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !Copyable(f.FieldType)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
@@ -907,7 +863,7 @@ namespace Stubs
         static bool Copyable(Type type)
         {
             if (type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
-            if (type.IsArray) return type.GetArrayRank() == 1 && Copyable(type.GetElementType());
+            if (type.IsArray) return Copyable(type.GetElementType());
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Copyable(type.GetGenericArguments()[0]);
         }
 
@@ -970,7 +926,6 @@ namespace Stubs
                     asyncLoads.Remove(op);
                     SwitchScene(op.sceneName);
                     op.progressValue = 1;
-                    op.isDone = true;
                 }
             }
         }

@@ -9,7 +9,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine
         /// <summary>Each frame advances game time by 1 / targetFrameRate (0.02 s when not set).</summary>
         public static int targetFrameRate
         {
-            get { return frameRate; }
             set { frameRate = value; }
         }
 
@@ -56,7 +54,7 @@ namespace UnityEngine
     {
         public static int width { get { return 720; } }
 
-        public static int sleepTimeout { get; set; }
+        public static int sleepTimeout { set { } }
     }
 
     public static class Time
@@ -70,7 +68,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Escape
     }
 
@@ -108,7 +105,7 @@ namespace UnityEngine
 
     public class GUIStyleState
     {
-        public Color textColor { get; set; }
+        public Color textColor { set { } }
     }
 
     public class GUIStyle
@@ -117,7 +114,7 @@ namespace UnityEngine
 
         public GUIStyleState normal { get { return normalState; } }
 
-        public int fontSize { get; set; }
+        public int fontSize { set { } }
     }
 
     public class GUILayoutOption

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame,
-// AsyncOperation) and WWW, a real HTTP GET. Stubs.Runtime resumes the coroutines that yield them.
+// AsyncOperation) and WWW, a real HTTP GET. Stubs.Runtime resumes the coroutines that yield
+// WaitForSeconds, WaitForEndOfFrame or a WWW; any other value waits a frame.
 using System;
 using System.Collections;
 using System.Net.Http;
@@ -50,7 +51,6 @@ namespace UnityEngine
         internal int requestFrame;
         internal int readyFrame;
         internal float progressValue;
-        internal bool isDone;
 
         internal AsyncOperation()
         {

@@ -219,9 +219,9 @@ namespace UnityEngine
             Runtime.CancelInvoke(this, methodName);
         }
 
+        /// <summary>Prints nothing: there is no console.</summary>
         public static void print(object message)
         {
-            Runtime.Log.Add(message == null ? "Null" : message.ToString());
         }
     }
 
@@ -314,7 +314,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        /// <summary>The rect's size: 100 x 100 until Image.SetNativeSize or a layout sets it.</summary>
+        /// <summary>The rect's size: 100 x 100 until Image.SetNativeSize sets it.</summary>
         internal Vector2 sizeDelta = new Vector2(100, 100);
 
         public Vector2 anchoredPosition
