@@ -300,8 +300,8 @@ public class GemPanel : MonoBehaviour
         mxb_remainingTime = mxb_adsTimeGap;
         InvokeRepeating("UpdateMxbAdsRemainingTime", 0, 1);
 
-        // Start hides the panel after setting up timers; the coin countdown then pauses while
-        // hidden, as Invoke does not run on inactive objects.
+        // Start hides the panel after setting up timers; the countdowns run on while it is
+        // hidden, as Invoke keeps running on inactive objects.
         gameObject.SetActive(false);
     }
     #endregion
