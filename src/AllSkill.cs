@@ -795,9 +795,6 @@ public class AllSkill : MonoBehaviour {
                 Manager.instace.soldierInfoItemList[i].SkillTempCritProb += 20;
         }
         soldierInfoItem.ShowSkillResult(Manager.instace.skillDes[skillID].skillName);
-        StartCoroutine(PulseDrill());
-        // The self-restart is launched while PulseDrillRun is still true. The undo step clears the
-        // flag 20 s later.
         StartCoroutine(CanclePulseDrill());
     }
 
@@ -813,7 +810,9 @@ public class AllSkill : MonoBehaviour {
             if (Manager.instace.soldierInfoItemList[i].soldier.race == Race.Ogre)
                 Manager.instace.soldierInfoItemList[i].SkillTempCritProb -= 20;
         }
+        // The next cycle starts only after the undo, so one loop lasts 80 s plus 20 s.
         PulseDrillRun = false;
+        StartCoroutine(PulseDrill());
     }
 
     void HeatMissile()
@@ -1219,7 +1218,7 @@ public class AllSkill : MonoBehaviour {
     }
 
     bool WishRun;
-    float wishApsd;
+    Dictionary<SoldierInfoItem, float> wishApsd = new Dictionary<SoldierInfoItem, float>();
     void Wish()
     {
         int skillID = 57;
@@ -1230,13 +1229,16 @@ public class AllSkill : MonoBehaviour {
             {
                 for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
                 {
-                    // Subtracts only where it will not push SkillTempAspd below zero.
-                    if (Manager.instace.soldierInfoItemList[i].SkillTempAspd >= wishApsd)
+                    // Each unit gets back its own amount, and only where it will not push
+                    // SkillTempAspd below zero.
+                    float amount;
+                    if (wishApsd.TryGetValue(Manager.instace.soldierInfoItemList[i], out amount) && Manager.instace.soldierInfoItemList[i].SkillTempAspd >= amount)
                     {
-                        Manager.instace.soldierInfoItemList[i].SkillTempAspd -= wishApsd;
+                        Manager.instace.soldierInfoItemList[i].SkillTempAspd -= amount;
                     }
                     Manager.instace.soldierInfoItemList[i].UpdateShowAspd();
                 }
+                wishApsd.Clear();
                 WishRun = false;
             }
             return;
@@ -1253,14 +1255,13 @@ public class AllSkill : MonoBehaviour {
             if (aspd >= 0.1f)
             {
                 Manager.instace.soldierInfoItemList[i].SkillTempAspd += 0.1f;
-                // A single field holds the amount, and it is overwritten on each pass. After the
-                // loop it holds the last unit's amount.
-                wishApsd = 0.1f;
+                // Each unit's amount is kept so the undo takes back exactly what it got.
+                wishApsd[Manager.instace.soldierInfoItemList[i]] = 0.1f;
             }
             else
             {
                 Manager.instace.soldierInfoItemList[i].SkillTempAspd += aspd;
-                wishApsd = aspd;
+                wishApsd[Manager.instace.soldierInfoItemList[i]] = aspd;
             }
             Manager.instace.soldierInfoItemList[i].UpdateShowAspd();
         }
@@ -1327,8 +1328,10 @@ public class AllSkill : MonoBehaviour {
     {
         yield return new WaitForSeconds(keepTime);
         deathSoldier.SkillTempAtk -= tempAtk;
-        // The flag clears only after the bonus ends, so the cycle is 90 + 10 + 10 s.
+        // The flag clears and the next cycle starts only after the bonus ends, so the cycle is
+        // 90 + 10 + 10 s.
         EvilScytheRun = false;
+        StartCoroutine(EvilScythe());
     }
 
     void DevilCry()

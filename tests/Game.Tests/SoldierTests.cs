@@ -226,6 +226,56 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TimerSkillsWithAnUndoStepRunAgainAfterIt()
+        {
+            // Pulse Drill (skill 34, open at 15): every 80 s, Ogres (soldier 6) +20 crit for 20 s.
+            // Evil Scythe (skill 60, open at 5): every 90 s one unit falls for 10 s, then has 5 x its
+            // panel ATK for 10 s. The game has run half a second when Seeded returns.
+            using (var s = Seeded("soldier_0_openSkill=i:34 soldier_0_atkLv=i:15 soldier_6=i:1 soldier_6_openSkill=i:60 soldier_6_atkLv=i:5"))
+            {
+                var list = GameSession.Game.soldierInfoItemList;
+                var ogre = list[1];
+                s.Run("wait 80");
+                Assert.Equal(20, ogre.SkillTempCritProb);
+                s.Run("wait 10");
+                Assert.Single(list, x => !x.enabled);
+                s.Run("wait 10");
+                Assert.Equal(0, ogre.SkillTempCritProb);
+                Assert.Single(list, x => x.enabled && x.SkillTempAtk == x.PanelAtk * 5);
+                s.Run("wait 10");
+                Assert.All(list, x => Assert.True(x.enabled && x.SkillTempAtk == 0));
+                s.Run("wait 70");
+                Assert.Equal(20, ogre.SkillTempCritProb);
+                s.Run("wait 20");
+                Assert.Equal(0, ogre.SkillTempCritProb);
+                Assert.Single(list, x => !x.enabled);
+                s.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void DroppingWishTakesBackFromEachUnitTheSpeedItGave()
+        {
+            // Wish (skill 57, open at 40) on soldier 1 takes up to 0.1 s off every unit's interval,
+            // less where that would pass the 0.2 s floor: soldier 0 at speed level 85 (0.22 s) gets 0.02.
+            using (var s = Seeded("soldier_0_aspdLv=i:85 soldier_1=i:1 soldier_1_openSkill=i:57 soldier_1_atkLv=i:40 gem=s:100"))
+            {
+                var list = GameSession.Game.soldierInfoItemList;
+                Assert.Equal(0.02f, list[0].SkillTempAspd, 4);
+                Assert.Equal(0.1f, list[1].SkillTempAspd, 4);
+                Open(s, 1);
+                s.Run("click " + Sc + "_skill_2/openSkillBtn");
+                s.Run("wait 0.3");
+                Runtime.Seed(1);
+                s.Run("click " + Panel + "/openSkillPanel/confirmBtn");
+                Assert.NotEqual(57, PlayerPrefs.GetInt("soldier_1_openSkill"));
+                Assert.Equal(0f, list[0].SkillTempAspd, 4);
+                Assert.Equal(0f, list[1].SkillTempAspd, 4);
+                s.AssertNoErrors();
+            }
+        }
+
+        [Fact]
         public void AnAttackSkillFiresOnEachAttackOnceItsOpenLevelIsReached()
         {
             // Absorb (skill 33, open at 40): each attack pays 1.5 x total ATK in gold.
