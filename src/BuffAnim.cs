@@ -46,18 +46,19 @@ public class BuffAnim : MonoBehaviour {
         curShowBuff.eulerAngles = Vector3.zero;
         curShowBuff.gameObject.SetActive(true);
         gameObject.SetActive(true);
-        curShowBuff.DOScale(1, 0.3f).SetEase(Ease.InOutQuad).onComplete = () =>
+        // The callbacks keep this run's icon, so a newer PlayAnim call before they fire does not
+        // redirect them; only the newest run hides the whole effect.
+        Transform buff = curShowBuff;
+        buff.DOScale(1, 0.3f).SetEase(Ease.InOutQuad).onComplete = () =>
          {
-             curShowBuff.DOMove(endPos, 0.5f);
+             buff.DOMove(endPos, 0.5f);
              // Loops forever with Yoyo, so it is only stopped by the Kill when the shrink
              // finishes.
-             var loop = curShowBuff.DORotate(new Vector3(0, 0, 180), 0.15f).SetLoops(-1, LoopType.Yoyo);
-             curShowBuff.DOScale(0, 0.8f).onComplete = () =>
+             var loop = buff.DORotate(new Vector3(0, 0, 180), 0.15f).SetLoops(-1, LoopType.Yoyo);
+             buff.DOScale(0, 0.8f).onComplete = () =>
              {
-                 // Callbacks read the curShowBuff field, so a newer PlayAnim call before they fire
-                 // redirects them to the newer icon.
-                 gameObject.SetActive(false);
-                 curShowBuff.gameObject.SetActive(false);
+                 if (buff == curShowBuff) gameObject.SetActive(false);
+                 buff.gameObject.SetActive(false);
                  loop.Kill();
              };
          };

@@ -39,6 +39,11 @@ namespace Game.Tests
                 SummonAndTap(s, BuffBoss.Type.Resistance);
                 Assert.True(s.Find("Canvas/buff/resistanceImage").activeSelf);
                 Assert.Equal(0.2f, game.boss.resistanceValue[0]);
+                // The four pickups fly in at once; each icon hides when its own flight ends.
+                s.Run("wait 2");
+                foreach (var icon in new[] { "atk", "aspd", "crystal", "resistance" })
+                    Assert.False(s.Find("Canvas/buffAnim/" + icon).activeSelf, icon);
+                Assert.False(s.Find("Canvas/buffAnim").activeSelf);
 
                 long sum = game.Gold + game.boss.Hp;
                 long reward = game.gemPanel.transform.Find("mask").GetComponent<GameReward>().GoldReward();
