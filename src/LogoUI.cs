@@ -52,6 +52,9 @@ public class LogoUI : MonoBehaviour
     }
     private  void ChangeScene()
     {
+        // Runs once: Update stops, and so does the shake loop, before the pieces merge.
+        enabled = false;
+        StopAllCoroutines();
         for (int i = 0; i < tweenerArr.Length; i++)
         {
             tweenerArr[i].Kill();
