@@ -176,6 +176,8 @@ public class OutlinePanel : MonoBehaviour
 
 
         if (second > 60 * 60 * 8) second = 60 * 60 * 8;
+        // No network time, or a save newer than it, counts as no time away.
+        if (second < 0) second = 0;
 
         gold = 0;
 

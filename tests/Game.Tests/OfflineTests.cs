@@ -85,6 +85,31 @@ namespace Game.Tests
     
 
         [Fact]
+        public void EarningsCountNoTimeWhenTheNetworkTimeIsLostBeforeTheAdLoads()
+        {
+            using (var s = GameSession.NewGame())
+            {
+                var game = GameSession.Game;
+                s.Run("click Canvas/operatePanel/bottomBar/gemPanelBtn");
+                s.Run("click Canvas/operatePanel/gemPanel/bg/scroll/content/gemAds/watchBtn");
+                s.Run("pause");
+                PlayerPrefs.SetString("outlineTime", DateTime.Now.AddHours(-1).ToString());
+                s.Run("resume");
+                Assert.True(s.Find(Panel + "/title").activeSelf);
+                // The resume's other time request comes back empty while the ad loads.
+                game.urlTime = DateTime.MinValue;
+                s.Run("wait 0.1");
+                Assert.Equal("0", s.Text(Panel + "/listBg/gold/Text"));
+                Assert.Equal(0, Rows()[0].damage);
+                long gold = game.Gold, hp = game.boss.Hp;
+                s.Run("click " + Panel + "/listBg/cancelBtn");
+                Assert.Equal(gold, game.Gold);
+                Assert.Equal(hp, game.boss.Hp);
+                s.AssertNoErrors();
+            }
+        }
+
+        [Fact]
         public void ResumeRightAfterAnotherAdWaitsForTheNextAdToLoad()
         {
             // The gem ad uses up the loaded ad, so BackGame preloads and the load tells the open panel.
