@@ -199,7 +199,7 @@ public class OutlinePanel : MonoBehaviour
 
         mark.enabled = true;
         listBg.gameObject.SetActive(true);
-        goldText.text = Manager.instace.NumShow(outlineDamage.ToString());
+        goldText.text = Manager.instace.NumShow(gold.ToString());
 
         outlinePower = (long)(Manager.instace.crystalPanel.PowerProduceRate / Manager.instace.crystalPanel.powerTime * second);
         outlineSpirit = (long)(Manager.instace.crystalPanel.SpiritProduceRate / Manager.instace.crystalPanel.spiritTime * second);
