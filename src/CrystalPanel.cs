@@ -84,9 +84,9 @@ public class CrystalPanel : MonoBehaviour
     Image spaceBtnBg;
 
     /// <summary>
-    /// Each stock setter caps the field at 9e14, writes the value to PlayerPrefs as a string
-    /// because PlayerPrefs has no long type, and refreshes the on-screen total. powerText must
-    /// already be found, so the setters are only usable after GetComponent.
+    /// Each stock setter caps the field at 9e14, writes the capped value to PlayerPrefs as a
+    /// string because PlayerPrefs has no long type, and refreshes the on-screen total. powerText
+    /// must already be found, so the setters are only usable after GetComponent.
     /// </summary>
     public long Power
     {
@@ -97,8 +97,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             power = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("power", value.ToString());
-            powerText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("power", power.ToString());
+            powerText.text = Manager.instace.NumShow(power.ToString());
         }
     }
     public long Spirit
@@ -110,8 +110,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             spirit = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("spirit", value.ToString());
-            spiritText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("spirit", spirit.ToString());
+            spiritText.text = Manager.instace.NumShow(spirit.ToString());
         }
     }
     public long Reality
@@ -123,8 +123,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             reality = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("reality", value.ToString());
-            realityText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("reality", reality.ToString());
+            realityText.text = Manager.instace.NumShow(reality.ToString());
         }
     }
     public long Soul
@@ -136,8 +136,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             soul = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("soul", value.ToString());
-            soulText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("soul", soul.ToString());
+            soulText.text = Manager.instace.NumShow(soul.ToString());
         }
     }
     public long _Time
@@ -149,8 +149,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             time = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("time", value.ToString());
-            timeText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("time", time.ToString());
+            timeText.text = Manager.instace.NumShow(time.ToString());
         }
     }
     public long Space
@@ -162,8 +162,8 @@ public class CrystalPanel : MonoBehaviour
         set
         {
             space = value < 900000000000000 ? value : 900000000000000;
-            PlayerPrefs.SetString("space", value.ToString());
-            spaceText.text = Manager.instace.NumShow(value.ToString());
+            PlayerPrefs.SetString("space", space.ToString());
+            spaceText.text = Manager.instace.NumShow(space.ToString());
         }
     }
 
