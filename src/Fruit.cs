@@ -133,6 +133,7 @@ public class Fruit : MonoBehaviour
         }
         index = 0;
         timer = 0f;
+        gap = gapTime;
         isStart = true;
         run = true;
         // 生成 2 - 4 轮
@@ -189,9 +190,8 @@ public class Fruit : MonoBehaviour
         // 转完两圈
         if (round <= 1)
         {
-            // Nothing in this class ever sets gap above zero, so every step runs on the next frame
-            // that gets here.
-            gap = 0f;
+            // Each step of the last laps waits longer, reaching gapTimeMax on the target cell.
+            gap += gapTimeAdd;
             // 到达奖励位置
             if (round == 0 && index == rewardIndex)
             {

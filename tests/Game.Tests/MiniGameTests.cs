@@ -98,13 +98,13 @@ namespace Game.Tests
                 Play(s, 1, Shop + "fruit/playBtn");
                 Click(s, Mask + "fruit/go");
                 Assert.Equal(10, G.gemPanel.Mxb);
-                s.Run("wait 6");
+                s.Run("wait 8");
                 Assert.Equal(25, G.gemPanel.Mxb);
                 Assert.Equal("x 15", s.Text(Mask + "rewardBg/rewardText"));
                 Assert.Equal("25", s.Text(Shop + "slots/totalMxbText"));
                 // Seed 7 stops on cell 16: 10 gems.
                 Play(s, 7, Mask + "fruit/go");
-                s.Run("wait 5");
+                s.Run("wait 7");
                 Assert.Equal(15, G.gemPanel.Mxb);
                 Assert.Equal(10, G.Gem);
                 s.AssertNoErrors();
@@ -142,7 +142,7 @@ namespace Game.Tests
                 foreach (var seed in new[] { 15, 5, 12, 8 })
                 {
                     Play(s, seed, Mask + "fruit/go");
-                    s.Run("wait 3.2");
+                    s.Run("wait 6");
                 }
                 Assert.Equal(220, soldier.BuffAtk);
                 Assert.Equal("(+220)", s.Text(Item + "gainAtkText"));
