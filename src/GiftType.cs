@@ -495,19 +495,19 @@ public class GiftType : MonoBehaviour {
                     race_0.Add(i);
                     break;
                 case Race.Ogre:
-                    race_0.Add(i);
+                    race_1.Add(i);
                     break;
                 case Race.Robot:
-                    race_0.Add(i);
+                    race_2.Add(i);
                     break;
                 case Race.Ghost:
-                    race_0.Add(i);
+                    race_3.Add(i);
                     break;
                 case Race.Ancient:
-                    race_0.Add(i);
+                    race_4.Add(i);
                     break;
                 case Race.Holy:
-                    race_0.Add(i);
+                    race_5.Add(i);
                     break;
             }
         }
