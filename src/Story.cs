@@ -105,15 +105,17 @@ public class Story : MonoBehaviour {
         
         yield return new WaitForSeconds(2.0f);
         
-        text.DOFade(0,1.0f);
+        // The next line fades in once the old one has faded out.
+        text.DOFade(0,1.0f).onComplete = () =>
+        {
+            text.text = storys[3];
+            text.DOFade(1, 1.0f);
+        };
         image_1.DOFade(0, 1.0f);
 
         Image bossBg = transform.Find("bossBg").GetComponent<Image>();
         Image body = bossBg.transform.Find("body").GetComponent<Image>();
         Image eye = body.transform.Find("eye").GetComponent<Image>();
-        
-        text.text = storys[3];
-        text.DOFade(1, 1.0f);
 
         yield return new WaitForSeconds(2.0f);
         
