@@ -180,6 +180,9 @@ public class Story : MonoBehaviour {
 
     void OnClick()
     {
+        // Loads the game once: the sequence stops and the button takes no second tap.
+        StopAllCoroutines();
+        startGame.interactable = false;
         SceneManager.LoadSceneAsync("game");
     }
 }
