@@ -23,7 +23,7 @@ public class Yomob : MonoBehaviour
 
     /// <summary>
     /// Resets the load flag so the next load callback notifies the outline panel again. Then it
-    /// initialises the SDK, preloads ads and starts the banner timer.
+    /// initialises the SDK, preloads ads and starts the banner timer if none is pending.
     /// </summary>
     void Init()
     {
@@ -36,7 +36,7 @@ public class Yomob : MonoBehaviour
         // The banner spans the screen width minus 200, with a height of 0.15625 times that width.
         // Example: a 1080-wide screen gives 880 × 137.5.
         Together.TGSDK.SetBannerConfig(bannerID, "TGBannerNormal", 100, 0, Screen.width - 200, 0.15625f * (Screen.width - 200), 30);
-        StartCoroutine(BannerSetTime());
+        if (!bannerShowRun) StartCoroutine(BannerSetTime());
     }
     private void Start()
     {
@@ -196,13 +196,18 @@ public class Yomob : MonoBehaviour
 
     public IEnumerator BannerSetTime()
     {
-        // Set at the start and cleared only by the banner close callback, so taps cannot start a
-        // second timer while one is pending.
+        // Set at the start and cleared by the banner close callback, or below when no banner is
+        // ready, so taps and Init cannot start a second timer while one is pending.
         bannerShowRun = true;
         yield return new WaitForSeconds(10 * 60);
         if(Together.TGSDK.CouldShowAd(bannerID))
         {
             Together.TGSDK.ShowAd(bannerID);
+        }
+        else
+        {
+            // No banner to show, so no close will come: the next tap starts a new timer.
+            bannerShowRun = false;
         }
     }
 
