@@ -1168,10 +1168,10 @@ public class SoldierInfoItem : MonoBehaviour
         {
             return;
         }
-        // Reset to y 60 before each run so repeated results restart from the same spot; the
-        // callback hides the text after the rise to 90.
+        // The previous rise is killed and the text reset to y 60, so repeated results restart
+        // from the same spot; the callback hides the text after the rise to 90.
+        skillresultText.rectTransform.DOKill();
         skillresultText.rectTransform.anchoredPosition = new Vector2(skillresultText.rectTransform.anchoredPosition.x, 60);
-        skillresultText.DORestart();
         skillresultText.enabled = true;
         skillresultText.rectTransform.DOAnchorPosY(90, 0.75f).onComplete = delegate ()
         {

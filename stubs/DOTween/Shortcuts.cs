@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcut extensions (DG.Tweening): the DO... calls on transforms and UI
-// graphics that the game makes, and the per-target controls DOKill, DORewind and DORestart.
+// graphics that the game makes, and the per-target controls DOKill and DORewind.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -92,22 +92,11 @@ namespace DG.Tweening
         /// <summary>Puts the tweens of the component, its transform or game object back at their start and pauses them.</summary>
         public static int DORewind(this Component target, bool includeDelay = true)
         {
-            return BackToStart(target, false);
-        }
-
-        /// <summary>Plays the tweens of the component, its transform or game object again from their start.</summary>
-        public static int DORestart(this Component target)
-        {
-            return BackToStart(target, true);
-        }
-
-        static int BackToStart(Component target, bool play)
-        {
             int count = 0;
             foreach (Tween tween in TweenManager.Of(target))
             {
                 tween.backwards = false;
-                tween.playing = play;
+                tween.playing = false;
                 tween.Goto(0f);
                 count++;
             }
