@@ -238,8 +238,8 @@ public class GemPanel : MonoBehaviour
         {
             return;
         }
-        // Rewinds any running shake tween first, so a second call does not stack loops on the
-        // button.
+        // Rewinds and kills any running shake tween first, so a second call does not stack loops
+        // on the button.
         OnDisable();
         //gem
         if (Manager.instace.yomob.CouldShowAds(Yomob.AdsType.Gem))
@@ -251,7 +251,7 @@ public class GemPanel : MonoBehaviour
         {
             gemAdsBtnImage.sprite = adIcons[1];
             // Unavailable ads show the offline icon with an endless yoyo shake; OnDisable rewinds
-            // it.
+            // and kills it.
             gemAdsBtnImage.transform.DORotate(new Vector3(0, 0, 20), 0.1f).SetLoops(-1, LoopType.Yoyo);
         }
         //mxb
@@ -273,6 +273,8 @@ public class GemPanel : MonoBehaviour
     {
         gemAdsBtnImage.transform.DORewind();
         mxbAdsBtnImage.transform.DORewind();
+        gemAdsBtnImage.transform.DOKill();
+        mxbAdsBtnImage.transform.DOKill();
     }
 
     public void SetTime()
