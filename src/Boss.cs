@@ -187,10 +187,11 @@ public class Boss : MonoBehaviour
         // hit 50, GoldRate 2 gives 30 damage and 60 gold.
         if (curDamage > Hp)
             curDamage = Hp;
-        // This subtraction can reach zero. The setter then fires the kill path.
+        // Counted before the subtraction, which can reach zero: the setter then fires the kill
+        // path, and the next boss starts every total at zero.
+        soldierInfoItem.totalDamage += curDamage;
         Hp -= curDamage;
         Manager.instace.Gold += (long)(curDamage * soldierInfoItem.GoldRate);
-        soldierInfoItem.totalDamage += curDamage;
     }
 
     long curDamage = 0;
