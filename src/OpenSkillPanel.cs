@@ -56,6 +56,8 @@ public class OpenSkillPanel :MonoBehaviour
 
         transform.localScale = Vector3.zero;
         gameObject.SetActive(true);
+        // The last opening's tween is kept alive for PlayBackwards, so it is killed here.
+        transform.DOKill();
         tweener = transform.DOScale(new Vector3(1, 1, 1), 0.3f).SetEase(Ease.InQuad).SetAutoKill(false);
     }
 
