@@ -1346,9 +1346,10 @@ public class AllSkill : MonoBehaviour {
         // written straight to Hp, so resistance and Damaged are skipped and gold and totalDamage
         // are updated here instead.
         long damage = (long)(long.Parse(Manager.instace.bossData[int.Parse(Manager.instace.boss.bossID)].Split(',')[0]) * 0.01f);
+        // Counted before Hp, whose kill path starts the next boss's totals at zero.
+        soldierInfoItem.totalDamage += damage;
         Manager.instace.boss.Hp -= damage;
         Manager.instace.Gold += (long)(soldierInfoItem.GoldRate * damage);
-        soldierInfoItem.totalDamage += damage;
         soldierInfoItem.ShowSkillResult(Manager.instace.skillDes[skillID].skillName, damage);
     }
 
