@@ -4,13 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Vector2 = UnityEngine.Vector2;
-using Vector3 = UnityEngine.Vector3;
 using UnityEngine.EventSystems;
-using LeanTween = DG.Tweening.DOTween;
-using Ease = DG.Tweening.Ease;
-using Tween = DG.Tweening.Tween;
-using TweenCallback = DG.Tweening.TweenCallback;
 
 public class SoldierPanel : MonoBehaviour
 {

@@ -12,11 +12,6 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
 
-    /// <summary>Only the target of a using alias in the game; it has no members.</summary>
-    public static class DOTween
-    {
-    }
-
     public abstract class Tween
     {
         public TweenCallback onComplete;
