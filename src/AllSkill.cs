@@ -1120,7 +1120,7 @@ public class AllSkill : MonoBehaviour {
         }
         // If the summed long overflows and wraps negative, the damage is clamped to a fixed large
         // value so the boss is never healed.
-        if (addAtk < 0) addAtk = 9000000000000000000;
+        if (addAtk < 0) addAtk = LIM.longMax;
         Manager.instace.boss.Damaged(addAtk, soldierInfoItem, true);
         soldierInfoItem.ShowSkillResult(Manager.instace.skillDes[skillID].skillName, addAtk);
     }
@@ -1509,7 +1509,7 @@ public class AllSkill : MonoBehaviour {
         long addAtk = (long)(soldierInfoItem.TotalAtk * soldierInfoItem.soldier.lv * Manager.instace.boss.Resistance_DamageRate(soldierInfoItem.soldier.race));
         // TotalAtk times level can go past the long range. A wrapped negative or oversized value
         // is clamped to the same ceiling.
-        if (addAtk > 9000000000000000000 || addAtk < 0) addAtk = 9000000000000000000;
+        if (addAtk > LIM.longMax || addAtk < 0) addAtk = LIM.longMax;
         Manager.instace.boss.Damaged(addAtk, soldierInfoItem, true);
         soldierInfoItem.ShowSkillResult(Manager.instace.skillDes[skillID].skillName, addAtk);
     }

@@ -638,9 +638,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         Power += PowerProduceRate;
-        if (Power > 9000000000000000000)
+        if (Power > LIM.longMax)
         {
-            Power = 9000000000000000000;
+            Power = LIM.longMax;
         }
         AddTextTween(powerAddText, PowerProduceRate.ToString(), powerText.text);
     }
@@ -652,9 +652,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         Spirit += SpiritProduceRate;
-        if (Spirit > 9000000000000000000)
+        if (Spirit > LIM.longMax)
         {
-            Spirit = 9000000000000000000;
+            Spirit = LIM.longMax;
         }
         AddTextTween(spiritAddText, SpiritProduceRate.ToString(), spiritText.text);
     }
@@ -666,9 +666,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         Reality += RealityProduceRate;
-        if (Reality > 9000000000000000000)
+        if (Reality > LIM.longMax)
         {
-            Reality = 9000000000000000000;
+            Reality = LIM.longMax;
         }
         AddTextTween(realityAddText, RealityProduceRate.ToString(), realityText.text);
     }
@@ -680,9 +680,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         Soul += SoulProduceRate;
-        if (Soul > 9000000000000000000)
+        if (Soul > LIM.longMax)
         {
-            Soul = 9000000000000000000;
+            Soul = LIM.longMax;
         }
         AddTextTween(soulAddText, SoulProduceRate.ToString(), soulText.text);
     }
@@ -694,9 +694,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         _Time += TimeProduceRate;
-        if (_Time > 9000000000000000000)
+        if (_Time > LIM.longMax)
         {
-            _Time = 9000000000000000000;
+            _Time = LIM.longMax;
         }
         AddTextTween(timeAddText, TimeProduceRate.ToString(), timeText.text);
     }
@@ -708,9 +708,9 @@ public class CrystalPanel : MonoBehaviour
             return;
         }
         Space += SpaceProduceRate;
-        if (Space > 9000000000000000000)
+        if (Space > LIM.longMax)
         {
-            Space = 9000000000000000000;
+            Space = LIM.longMax;
         }
         AddTextTween(spaceAddText, SpaceProduceRate.ToString(), spaceText.text);
     }

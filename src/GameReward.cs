@@ -89,7 +89,7 @@ public class GameReward : MonoBehaviour
         // 数量
         if (ms < 0)
         {
-            ms = 9000000000000000000L;
+            ms = LIM.longMax;
         }
         else if (ms < 1000)
         {

@@ -201,9 +201,9 @@ public class GemPanel : MonoBehaviour
         switchBtnText.text = Manager.instace.baseLanguage[8];
         //黄金
         switchGold = long.Parse(PlayerPrefs.GetString("damagedMin")) * 5;
-        if (switchGold > 9000000000000000000L)
+        if (switchGold > LIM.longMax)
         {
-            switchGold = 9000000000000000000L;
+            switchGold = LIM.longMax;
         }
         else if(switchGold < switchGoldMin)
         {

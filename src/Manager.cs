@@ -55,7 +55,7 @@ public class Manager : MonoBehaviour {
         get { return _gold; }
         set
         {
-            if (value > 9000000000000000000 || value < 0) value = 9000000000000000000;
+            if (value > LIM.longMax || value < 0) value = LIM.longMax;
             _gold = value;
 
             goldText.text = NumShow(_gold.ToString());

@@ -102,7 +102,7 @@ public class OutlinePanel : MonoBehaviour
     {
         Manager.instace.boss.Hp -= outlineDamage;
         gold = gold * 2;
-        if (gold<0) gold=(long)9E18;
+        if (gold<0) gold=LIM.longMax;
         Manager.instace.Gold += gold;
         Manager.instace.crystalPanel.Power += outlinePower;
         Manager.instace.crystalPanel.Spirit += outlineSpirit;
@@ -184,7 +184,7 @@ public class OutlinePanel : MonoBehaviour
         for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
         {
             long damage = (long)(Manager.instace.soldierInfoItemList[i].DPS * second);
-            if (damage > 9E18 || damage < 0) damage = (long)9E18;
+            if (damage > 9E18 || damage < 0) damage = LIM.longMax;
             outlineDamage += damage;
 
             Manager.instace.outlineListPanel.SetList(Manager.instace.soldierInfoItemList[i].soldierImage.sprite,
@@ -193,9 +193,9 @@ public class OutlinePanel : MonoBehaviour
             if (gold >=0)
             gold += (long)(damage * Manager.instace.soldierInfoItemList[i].GoldRate);
         }
-        if (gold<0)gold=(long)9E18;
+        if (gold<0)gold=LIM.longMax;
 
-        outlineDamage= outlineDamage < 0 ? (long)9E18 : outlineDamage;
+        outlineDamage= outlineDamage < 0 ? LIM.longMax : outlineDamage;
 
         mark.enabled = true;
         listBg.gameObject.SetActive(true);

@@ -189,10 +189,10 @@ public class SoldierInfoItem : MonoBehaviour
         }
         set
         {
-            if (value < 0 || value > 9000000000000000000L)
+            if (value < 0 || value > LIM.longMax)
             {
                 // 上限
-                value = 9000000000000000000L;
+                value = LIM.longMax;
             }
 
             PlayerPrefs.SetString("soldier_" + soldier.id + "_atk", value.ToString());
