@@ -96,7 +96,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            power = value < 900000000000000 ? value : 900000000000000;
+            power = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("power", power.ToString());
             powerText.text = Manager.instace.NumShow(power.ToString());
         }
@@ -109,7 +109,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            spirit = value < 900000000000000 ? value : 900000000000000;
+            spirit = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("spirit", spirit.ToString());
             spiritText.text = Manager.instace.NumShow(spirit.ToString());
         }
@@ -122,7 +122,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            reality = value < 900000000000000 ? value : 900000000000000;
+            reality = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("reality", reality.ToString());
             realityText.text = Manager.instace.NumShow(reality.ToString());
         }
@@ -135,7 +135,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            soul = value < 900000000000000 ? value : 900000000000000;
+            soul = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("soul", soul.ToString());
             soulText.text = Manager.instace.NumShow(soul.ToString());
         }
@@ -148,7 +148,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            time = value < 900000000000000 ? value : 900000000000000;
+            time = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("time", time.ToString());
             timeText.text = Manager.instace.NumShow(time.ToString());
         }
@@ -161,7 +161,7 @@ public class CrystalPanel : MonoBehaviour
         }
         set
         {
-            space = value < 900000000000000 ? value : 900000000000000;
+            space = value < LIM.crystalMax ? value : LIM.crystalMax;
             PlayerPrefs.SetString("space", space.ToString());
             spaceText.text = Manager.instace.NumShow(space.ToString());
         }
@@ -291,9 +291,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Power_lv * 2 * transmigrationReward * (1 + PowerGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -303,9 +303,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Spirit_lv * 2 * transmigrationReward * (1 + SpiritGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -315,9 +315,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Reality_lv * 2 * transmigrationReward * (1 + RealityGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -327,9 +327,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Soul_lv * 2 * transmigrationReward * (1 + SoulGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -339,9 +339,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Time_lv * 2 * transmigrationReward * (1 + TimeGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -351,9 +351,9 @@ public class CrystalPanel : MonoBehaviour
         get
         {
             int num = (int)(Space_lv * 2 * transmigrationReward * (1 + SpaceGiftPercent));
-            if (num > 1000000)
+            if (num > LIM.crystalProduceMax)
             {
-                num = 1000000;
+                num = LIM.crystalProduceMax;
             }
             return num;
         }
@@ -984,7 +984,7 @@ public class CrystalPanel : MonoBehaviour
         }
 
         // Exact equality works because the produce getters clamp to exactly 1,000,000.
-        if (num == 1000000)
+        if (num == LIM.crystalProduceMax)
         {
             upBtn.interactable = false;
         }

@@ -208,12 +208,12 @@ public class OutlinePanel : MonoBehaviour
         outlineTime = (long)(Manager.instace.crystalPanel.TimeProduceRate / Manager.instace.crystalPanel.timeTime * second);
         outlineSpace = (long)(Manager.instace.crystalPanel.SpaceProduceRate / Manager.instace.crystalPanel.spaceTime * second);
 
-        outlinePower = outlinePower > 9E14 ? (long)9E14 : outlinePower;
-        outlineSpirit = outlineSpirit > 9E14 ? (long)9E14 : outlineSpirit;
-        outlineReality = outlineReality > 9E14 ? (long)9E14 : outlineReality;
-        outlineSoul = outlineSoul > 9E14 ? (long)9E14 : outlineSoul;
-        outlineTime = outlineTime > 9E14 ? (long)9E14 : outlineTime;
-        outlineSpace = outlineSpace > 9E14 ? (long)9E14 : outlineSpace;
+        outlinePower = outlinePower > LIM.crystalMax ? LIM.crystalMax : outlinePower;
+        outlineSpirit = outlineSpirit > LIM.crystalMax ? LIM.crystalMax : outlineSpirit;
+        outlineReality = outlineReality > LIM.crystalMax ? LIM.crystalMax : outlineReality;
+        outlineSoul = outlineSoul > LIM.crystalMax ? LIM.crystalMax : outlineSoul;
+        outlineTime = outlineTime > LIM.crystalMax ? LIM.crystalMax : outlineTime;
+        outlineSpace = outlineSpace > LIM.crystalMax ? LIM.crystalMax : outlineSpace;
 
         powerText.text= Manager.instace.NumShow(outlinePower.ToString());
         spiritText.text = Manager.instace.NumShow(outlineSpirit.ToString());
