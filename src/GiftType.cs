@@ -120,7 +120,7 @@ public class GiftType : MonoBehaviour {
     /// </summary>
     int RealGiftLimit{
         get{
-             return 100 + 10 * Manager.instace.transmigration;
+             return LIM.giftLimit + LIM.giftLimitUp * Manager.instace.transmigration;
         }
     }
 
@@ -132,7 +132,7 @@ public class GiftType : MonoBehaviour {
     {
         get
         {
-            return 99 + 10 * Manager.instace.transmigration;
+            return 99 + LIM.giftLimitUp * Manager.instace.transmigration;
         }
     }
 
@@ -153,42 +153,42 @@ public class GiftType : MonoBehaviour {
                 float atkPercent_Holy = PlayerPrefs.GetFloat("giftAtkPercent_5");
                 // The Atk cap is 0.03 × Realgiftlimit. At 0 rebirths that is 0.03 × 99 = 2.97,
                 // which is a 297% bonus.
-                if(atkPercent_Human >= 0.03f * Realgiftlimit)
+                if(atkPercent_Human >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_0.interactable)
                     {
                         btn_0.interactable = false;
                     }
                 }
-                if(atkPercent_Ogre >= 0.03f * Realgiftlimit)
+                if(atkPercent_Ogre >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_1.interactable)
                     {
                         btn_1.interactable = false;
                     }
                 }
-                if (atkPercent_Robot >= 0.03f * Realgiftlimit)
+                if (atkPercent_Robot >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_2.interactable)
                     {
                         btn_2.interactable = false;
                     }
                 }
-                if (atkPercent_Ghost >= 0.03f * Realgiftlimit)
+                if (atkPercent_Ghost >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_3.interactable)
                     {
                         btn_3.interactable = false;
                     }
                 }
-                if (atkPercent_Ancient >= 0.03f * Realgiftlimit)
+                if (atkPercent_Ancient >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_4.interactable)
                     {
                         btn_4.interactable = false;
                     }
                 }
-                if (atkPercent_Holy >= 0.03f * Realgiftlimit)
+                if (atkPercent_Holy >= LIM.giftAtkPercent * Realgiftlimit)
                 {
                     if (btn_5.interactable)
                     {
@@ -197,7 +197,7 @@ public class GiftType : MonoBehaviour {
                 }
                 // The "[value]" placeholder shows the per-point step as a percent (3%). The
                 // running total is appended after it with no decimals.
-                string value = (0.03f * 100).ToString() + "%";
+                string value = (LIM.giftAtkPercent * 100).ToString() + "%";
                 text_0.text = Manager.instace.baseLanguage[41].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Human)).Replace("[value]", value) + (atkPercent_Human * 100).ToString("f0") +  "%";
                 text_1.text = Manager.instace.baseLanguage[41].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ogre)).Replace("[value]", value) + (atkPercent_Ogre * 100).ToString("f0") +  "%";
                 text_2.text = Manager.instace.baseLanguage[41].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Robot)).Replace("[value]", value) + (atkPercent_Robot * 100).ToString("f0") + "%";
@@ -215,42 +215,42 @@ public class GiftType : MonoBehaviour {
                 string aspd_Ancient = PlayerPrefs.GetFloat("giftAspd_4").ToString("f2");
                 string aspd_Holy = PlayerPrefs.GetFloat("giftAspd_5").ToString("f2");
                 // The Aspd cap is 0.02 × RealGiftLimit. At 0 rebirths that is 2.00.
-                if(float.Parse(aspd_Human) >= 0.02f * RealGiftLimit)
+                if(float.Parse(aspd_Human) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_0.interactable)
                     {
                         btn_0.interactable = false;
                     }
                 }
-                if(float.Parse(aspd_Ogre) >= 0.02f * RealGiftLimit)
+                if(float.Parse(aspd_Ogre) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_1.interactable)
                     {
                         btn_1.interactable = false;
                     }
                 }
-                if (float.Parse(aspd_Robot) >= 0.02f * RealGiftLimit)
+                if (float.Parse(aspd_Robot) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_2.interactable)
                     {
                         btn_2.interactable = false;
                     }
                 }
-                if (float.Parse(aspd_Ghost) >= 0.02f * RealGiftLimit)
+                if (float.Parse(aspd_Ghost) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_3.interactable)
                     {
                         btn_3.interactable = false;
                     }
                 }
-                if (float.Parse(aspd_Ancient) >= 0.02f * RealGiftLimit)
+                if (float.Parse(aspd_Ancient) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_4.interactable)
                     {
                         btn_4.interactable = false;
                     }
                 }
-                if (float.Parse(aspd_Holy) >= 0.02f * RealGiftLimit)
+                if (float.Parse(aspd_Holy) >= LIM.giftAspd * RealGiftLimit)
                 {
                     if (btn_5.interactable)
                     {
@@ -258,59 +258,59 @@ public class GiftType : MonoBehaviour {
                     }
                 }
                 // The Aspd step is shown as a raw number, not a percent.
-                text_0.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Human)).Replace("[value]", (0.02f).ToString()) + aspd_Human;
-                text_1.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ogre)).Replace("[value]", (0.02f).ToString()) + aspd_Ogre;
-                text_2.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Robot)).Replace("[value]", (0.02f).ToString()) + aspd_Robot;
-                text_3.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ghost)).Replace("[value]", (0.02f).ToString()) + aspd_Ghost;
-                text_4.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ancient)).Replace("[value]", (0.02f).ToString()) + aspd_Ancient;
-                text_5.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Holy)).Replace("[value]", (0.02f).ToString()) + aspd_Holy;
+                text_0.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Human)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Human;
+                text_1.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ogre)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Ogre;
+                text_2.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Robot)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Robot;
+                text_3.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ghost)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Ghost;
+                text_4.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Ancient)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Ancient;
+                text_5.text = Manager.instace.baseLanguage[42].Replace("[race]", Manager.instace.RaceShowSwitch(Race.Holy)).Replace("[value]", LIM.giftAspd.ToString()) + aspd_Holy;
                 break;
             case Type.Crystal:
                 // Crystal bonuses are stored on the crystal panel, not in PlayerPrefs. The cap is
                 // 0.05 × RealGiftLimit, which is 5.0 (500%) at 0 rebirths.
-                if(Manager.instace.crystalPanel.PowerGiftPercent >= 0.05f *RealGiftLimit)
+                if(Manager.instace.crystalPanel.PowerGiftPercent >= LIM.giftCrystalPercent *RealGiftLimit)
                 {
                     if (btn_0.interactable)
                     {
                         btn_0.interactable = false;
                     }
                 }
-                if(Manager.instace.crystalPanel.SpiritGiftPercent >= 0.05f * RealGiftLimit)
+                if(Manager.instace.crystalPanel.SpiritGiftPercent >= LIM.giftCrystalPercent * RealGiftLimit)
                 {
                     if(btn_1.interactable)
                     {
                         btn_1.interactable = false;
                     }
                 }
-                if (Manager.instace.crystalPanel.RealityGiftPercent >= 0.05f * RealGiftLimit)
+                if (Manager.instace.crystalPanel.RealityGiftPercent >= LIM.giftCrystalPercent * RealGiftLimit)
                 {
                     if (btn_2.interactable)
                     {
                         btn_2.interactable = false;
                     }
                 }
-                if (Manager.instace.crystalPanel.SoulGiftPercent >= 0.05f * RealGiftLimit)
+                if (Manager.instace.crystalPanel.SoulGiftPercent >= LIM.giftCrystalPercent * RealGiftLimit)
                 {
                     if (btn_3.interactable)
                     {
                         btn_3.interactable = false;
                     }
                 }
-                if (Manager.instace.crystalPanel.TimeGiftPercent >= 0.05f * RealGiftLimit)
+                if (Manager.instace.crystalPanel.TimeGiftPercent >= LIM.giftCrystalPercent * RealGiftLimit)
                 {
                     if (btn_4.interactable)
                     {
                         btn_4.interactable = false;
                     }
                 }
-                if (Manager.instace.crystalPanel.SpaceGiftPercent >= 0.05f * RealGiftLimit)
+                if (Manager.instace.crystalPanel.SpaceGiftPercent >= LIM.giftCrystalPercent * RealGiftLimit)
                 {
                     if (btn_5.interactable)
                     {
                         btn_5.interactable = false;
                     }
                 }
-                string valueCrystal = (0.05f * 100).ToString() + "%";
+                string valueCrystal = (LIM.giftCrystalPercent * 100).ToString() + "%";
                 // baseLanguage entries 21 to 26 supply the crystal names, in the same order as
                 // buttons 0 to 5.
                 text_0.text = Manager.instace.baseLanguage[43].Replace("[name]", Manager.instace.baseLanguage[21]).Replace("[value]", valueCrystal) + (Manager.instace.crystalPanel.PowerGiftPercent * 100).ToString("f0") + "%";
@@ -324,14 +324,14 @@ public class GiftType : MonoBehaviour {
                 // GoldRate uses a single global value, so only row 0 is updated.
                 float goldRate = PlayerPrefs.GetFloat("giftGoldRate");
                 // The cap is 0.005 × Realgiftlimit. At 0 rebirths that is 0.495, shown as 49.5%.
-                if (goldRate >= 0.005f * Realgiftlimit)
+                if (goldRate >= LIM.giftGoldRate * Realgiftlimit)
                 {
                     if (btn_0.interactable)
                     {
                         btn_0.interactable = false;
                     }
                 }
-                string valueGR = (0.005f * 100).ToString() + "%";
+                string valueGR = (LIM.giftGoldRate * 100).ToString() + "%";
                 // One decimal place is used because each step is 0.5%.
                 text_0.text = Manager.instace.baseLanguage[120].Replace("[value]",valueGR) + (goldRate * 100).ToString("f1") + "%";
                 break;
@@ -360,7 +360,7 @@ public class GiftType : MonoBehaviour {
             case Type.Atk:
                 // The value read back from PlayerPrefs defaults to 0 when the key is missing, so
                 // the first click stores 0.03.
-                PlayerPrefs.SetFloat(giftAtkPercent_Num, PlayerPrefs.GetFloat(giftAtkPercent_Num) + 0.03f);
+                PlayerPrefs.SetFloat(giftAtkPercent_Num, PlayerPrefs.GetFloat(giftAtkPercent_Num) + LIM.giftAtkPercent);
                 // Only info items of the matching race refresh their displayed attack.
                 for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
                 {
@@ -371,7 +371,7 @@ public class GiftType : MonoBehaviour {
                 }
                 break;
             case Type.Aspd:
-                PlayerPrefs.SetFloat(giftApsd_Nunm, PlayerPrefs.GetFloat(giftApsd_Nunm) + 0.02f);
+                PlayerPrefs.SetFloat(giftApsd_Nunm, PlayerPrefs.GetFloat(giftApsd_Nunm) + LIM.giftAspd);
                 for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
                 {
                     if (Manager.instace.soldierInfoItemList[i].soldier.race == race)
@@ -386,27 +386,27 @@ public class GiftType : MonoBehaviour {
                 switch (whichCrystal)
                 {
                     case 0:
-                        Manager.instace.crystalPanel.PowerGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.PowerGiftPercent += LIM.giftCrystalPercent;
                         break;
                     case 1:
-                        Manager.instace.crystalPanel.SpiritGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.SpiritGiftPercent += LIM.giftCrystalPercent;
                         break;
                     case 2:
-                        Manager.instace.crystalPanel.RealityGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.RealityGiftPercent += LIM.giftCrystalPercent;
                         break;
                     case 3:
-                        Manager.instace.crystalPanel.SoulGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.SoulGiftPercent += LIM.giftCrystalPercent;
                         break;
                     case 4:
-                        Manager.instace.crystalPanel.TimeGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.TimeGiftPercent += LIM.giftCrystalPercent;
                         break;
                     case 5:
-                        Manager.instace.crystalPanel.SpaceGiftPercent += 0.05f;
+                        Manager.instace.crystalPanel.SpaceGiftPercent += LIM.giftCrystalPercent;
                         break;
                 }
                 break;
             case Type.GoldRate:
-                PlayerPrefs.SetFloat("giftGoldRate", PlayerPrefs.GetFloat("giftGoldRate") + 0.005f);
+                PlayerPrefs.SetFloat("giftGoldRate", PlayerPrefs.GetFloat("giftGoldRate") + LIM.giftGoldRate);
                 for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
                 {
                     Manager.instace.soldierInfoItemList[i].GoldRate = Manager.instace.soldierInfoItemList[i].GoldRate;

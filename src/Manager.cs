@@ -199,8 +199,8 @@ public class Manager : MonoBehaviour {
         memoryUp = PlayerPrefs.GetInt("memory") == 0 ? false : true;
         // Example: transmigration 3 gives 200 + 150 = 350. From 6 upward the sum reaches or passes
         // 500 and is held at 500.
-        curLvMax = 200 + transmigration * 50;
-        if (curLvMax > 500) curLvMax = 500;
+        curLvMax = 200 + transmigration * LIM.lvLimitUp;
+        if (curLvMax > LIM.lvMax) curLvMax = LIM.lvMax;
 
         // The rate prompt opens after 600 seconds of play until the "rate" key is set to a
         // non-zero value.

@@ -23,7 +23,7 @@ public class Transmigration : MonoBehaviour
         // after one earlier rebirth.
         transform.Find("valueText").GetComponent<Text>().text = Manager.instace.baseLanguage[77].Replace("[value]", (PlayerPrefs.GetInt("transmigration") + 1).ToString());
         transform.Find("confirmBtn/Text").GetComponent<Text>().text = Manager.instace.baseLanguage[16];
-        transform.Find("desText").GetComponent<Text>().text = Manager.instace.baseLanguage[78].Replace("\\n", "\n").Replace("[lvLimitUp]", 50.ToString()).Replace("[lvMax]", 500.ToString()).Replace("[giftLimitUp]", 10.ToString());
+        transform.Find("desText").GetComponent<Text>().text = Manager.instace.baseLanguage[78].Replace("\\n", "\n").Replace("[lvLimitUp]", LIM.lvLimitUp.ToString()).Replace("[lvMax]", LIM.lvMax.ToString()).Replace("[giftLimitUp]", LIM.giftLimitUp.ToString());
         transform.Find("confirmBtn").GetComponent<Button>().onClick.AddListener(() =>
         {
             Delete();
