@@ -113,12 +113,12 @@ public class Fruit : MonoBehaviour
     {
         // isStart blocks a second spin until ShowCloseBtn clears it, so the coins are not charged
         // twice.
-        if (isStart || Manager.instace.gemPanel.Mxb < 10)
+        if (isStart || Manager.instace.gemPanel.Mxb < GemPanel.fruitPrice)
         {
             return;
         }
         // 之后的世界需 10 梦想币
-        Manager.instace.gemPanel.Mxb -= 10;
+        Manager.instace.gemPanel.Mxb -= GemPanel.fruitPrice;
         closeBtn.gameObject.SetActive(false);
         gameReward.CloseRewardBg();
         if (lastSelectedImage != null)

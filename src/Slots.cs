@@ -62,10 +62,10 @@ public class Slots : MonoBehaviour
         {
             // isStart blocks a second spin while reels are still moving, which would start
             // duplicate tween chains.
-            if (isStart || Manager.instace.gemPanel.Mxb < 5)
+            if (isStart || Manager.instace.gemPanel.Mxb < GemPanel.slotsPrice)
                 return;
 
-            Manager.instace.gemPanel.Mxb -= 5;
+            Manager.instace.gemPanel.Mxb -= GemPanel.slotsPrice;
 
             isStart = true;
             
@@ -361,7 +361,7 @@ public class Slots : MonoBehaviour
                 Manager.instace.Gold += rewardCount;
                 break;
             case 7:
-                rewardCount = 10;
+                rewardCount = GameReward.gemReward;
                 Manager.instace.Gem += rewardCount;
                 break;
         }

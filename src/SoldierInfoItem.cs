@@ -890,7 +890,7 @@ public class SoldierInfoItem : MonoBehaviour
         {
             if (soldier.lv == starLightLv[i] - 1)
             {
-                long atk = (long)((NextLvAtk + SkillAtk + StarAtk) * 0.5f);
+                long atk = (long)((NextLvAtk + SkillAtk + StarAtk) * LIM.starRewardAtkPercent);
                 atkText.text = "(+" + Manager.instace.NumShow(atk.ToString()) + ")";
                 aspdText.text = "(-" + UpStarAspdAdd() + ")";
                 break;
@@ -898,7 +898,7 @@ public class SoldierInfoItem : MonoBehaviour
             else if (soldier.lv == starLightLv[i])
             {
                 // 加star atk
-                long atk = (long)((NextLvAtk + SkillAtk + StarAtk) * 0.5f);
+                long atk = (long)((NextLvAtk + SkillAtk + StarAtk) * LIM.starRewardAtkPercent);
                 if (isAtk)
                 {
                     // Claim only if unclaimed, so repeated calls at the same level never grant it
@@ -1124,7 +1124,7 @@ public class SoldierInfoItem : MonoBehaviour
         // values; 0 never crits.
         if (UnityEngine.Random.Range(0, 100) < TotalCritProb)
         {
-            atk = atk * 2;
+            atk = atk * LIM.crit;
         }
         Manager.instace.boss.Damaged(atk, this, false);
         allSkill.AttackingCall();

@@ -334,11 +334,11 @@ public class SoldierPanel : MonoBehaviour
         {
             // The price grows exponentially with soldier level and is truncated to a whole number.
             // For example, with a base of 100 at level 10, 100 × 1.092^10 ≈ 241.
-            upLvGold = (long)(soldierInfoItem.baseValue.upLvGoldBaseValue * Mathf.Pow(1.092f, soldierInfoItem.soldier.lv));
+            upLvGold = (long)(soldierInfoItem.baseValue.upLvGoldBaseValue * Mathf.Pow(LIM.upLvGold, soldierInfoItem.soldier.lv));
         }
         else if (soldierInfoItem.soldier.race < Race.Comb_0)
         {
-            upLvGold = (long)(soldierInfoItem.baseValue.upLvGoldBaseValue * Mathf.Pow(1.097f, soldierInfoItem.soldier.lv));
+            upLvGold = (long)(soldierInfoItem.baseValue.upLvGoldBaseValue * Mathf.Pow(LIM.upLvGold_1, soldierInfoItem.soldier.lv));
         }
         else
         {

@@ -114,10 +114,10 @@ public class Turntable : MonoBehaviour
 
     void OnPointerClick()
     {
-        if (isStart || Manager.instace.gemPanel.Mxb < 3)
+        if (isStart || Manager.instace.gemPanel.Mxb < GemPanel.turntablePrice)
             return;
 
-        Manager.instace.gemPanel.Mxb -= 3;
+        Manager.instace.gemPanel.Mxb -= GemPanel.turntablePrice;
         
         isStart = true;
         
@@ -165,11 +165,11 @@ public class Turntable : MonoBehaviour
         else if (rewardBg.eulerAngles.z >= 90 && rewardBg.eulerAngles.z < 150)
         {
             // Every buff lasts 120 and starts from its label's world position.
-            gameReward.buff.SetBuffInfo(1,120, buff[1].position);
+            gameReward.buff.SetBuffInfo(1, GameReward.buffTime, buff[1].position);
         }
         else if (rewardBg.eulerAngles.z >= 150 && rewardBg.eulerAngles.z < 210)
         {
-            gameReward.buff.SetBuffInfo(2,120, buff[2].position);
+            gameReward.buff.SetBuffInfo(2, GameReward.buffTime, buff[2].position);
         }
         else if (rewardBg.eulerAngles.z >= 210 && rewardBg.eulerAngles.z < 270)
         {
@@ -177,11 +177,11 @@ public class Turntable : MonoBehaviour
         }
         else if (rewardBg.eulerAngles.z >= 270 && rewardBg.eulerAngles.z < 330)
         {
-            gameReward.buff.SetBuffInfo(3,120, buff[3].position);
+            gameReward.buff.SetBuffInfo(3, GameReward.buffTime, buff[3].position);
         }
         else
         {
-            gameReward.buff.SetBuffInfo(0,120, buff[0].position);
+            gameReward.buff.SetBuffInfo(0, GameReward.buffTime, buff[0].position);
         }
         
         StartCoroutine(ShowCloseBtn());
