@@ -130,8 +130,7 @@ public class Boss : MonoBehaviour
             Manager.instace.soldierInfoItemList[i].totalDamage = 0;
         }
         this.bossID = bossID.ToString();
-        var s = Resources.Load(("Texture/Boss/boss_" + bossID), typeof(Sprite)) as Sprite;
-        bossImage.sprite = s;
+        bossImage.sprite = Resources.Load("Texture/Boss/boss_" + bossID, typeof(Sprite)) as Sprite;
         bossImage.SetNativeSize();
         var bossInfoArray = Manager.instace.bossData[bossID + 1];
         var bossInfoString = bossInfoArray.Split(',');

@@ -8,10 +8,6 @@ public class InAppPurchasing : MonoBehaviour, IStoreListener
     private UnityAction getItemCall;//购买成功执行
     private static IStoreController storeController; //定义appstore的控制器
 
-    public InAppPurchasing()
-    {
-    }
-    
     /// <summary>
     /// 初始化产品基本信息
     /// id必须和苹果后台配置的一样

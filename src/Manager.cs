@@ -644,8 +644,7 @@ public class Manager : MonoBehaviour {
         else
         {
             System.DateTime dt = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            System.DateTime dt_ = dt.AddMilliseconds(System.Convert.ToDouble(www.text.Substring(2)));
-            urlTime = dt_;
+            urlTime = dt.AddMilliseconds(System.Convert.ToDouble(www.text.Substring(2)));
         }
     }
 
@@ -662,8 +661,7 @@ public class Manager : MonoBehaviour {
         else
         {
             System.DateTime dt = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            System.DateTime dt_ = dt.AddMilliseconds(System.Convert.ToDouble(www.text.Substring(2)));
-            urlTime = dt_;
+            urlTime = dt.AddMilliseconds(System.Convert.ToDouble(www.text.Substring(2)));
 
             action();
         }

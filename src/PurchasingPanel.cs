@@ -262,10 +262,6 @@ public class PurchasingPanel : MonoBehaviour
         {
             msgPanel.gameObject.SetActive(false);
         };
-        if (payText.gameObject.activeSelf)
-        {
-            yield break;
-        }
     }
 
     private void ShowPayChannel()
@@ -274,7 +270,7 @@ public class PurchasingPanel : MonoBehaviour
         msgPanel.localScale = Vector3.zero;
         msgPanel.gameObject.SetActive(true);
         msgText.text = string.Empty;
-        payText.text = Manager.instace.baseLanguage[100]; ;
+        payText.text = Manager.instace.baseLanguage[100];
         payText.gameObject.SetActive(true);       
         msgPanel.DOScale(1f, 0.15f);
     }

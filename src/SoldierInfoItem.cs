@@ -108,7 +108,7 @@ public class SoldierInfoItem : MonoBehaviour
         get
         {
             // add x% -> (PanelAtk + (x% PanelAtk)) / atkspd * damageRate
-            return ((float)PanelAtk + GiftAtkPercent * PanelAtk) / Aspd * Manager.instace.boss.Resistance_DamageRate((Race)soldier.race);
+            return (PanelAtk + GiftAtkPercent * PanelAtk) / Aspd * Manager.instace.boss.Resistance_DamageRate(soldier.race);
         }
     }
 
