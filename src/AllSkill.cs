@@ -823,10 +823,10 @@ public class AllSkill : MonoBehaviour {
         // anything else does nothing.
         float prob1 = 20;
         float prob2 = 10;
-        float prob = Random.Range(0, 100);
+        float roll = Random.Range(0, 100);
         long addAtk = 0;
-        if (prob < prob1) addAtk = (long)(soldierInfoItem.TotalAtk * 2 * Manager.instace.boss.Resistance_DamageRate(soldierInfoItem.soldier.race));
-        else if (prob < prob1 + prob2) addAtk = (long)(soldierInfoItem.TotalAtk * 5 * Manager.instace.boss.Resistance_DamageRate(soldierInfoItem.soldier.race));
+        if (roll < prob1) addAtk = (long)(soldierInfoItem.TotalAtk * 2 * Manager.instace.boss.Resistance_DamageRate(soldierInfoItem.soldier.race));
+        else if (roll < prob1 + prob2) addAtk = (long)(soldierInfoItem.TotalAtk * 5 * Manager.instace.boss.Resistance_DamageRate(soldierInfoItem.soldier.race));
         else return;
         Manager.instace.boss.Damaged(addAtk, soldierInfoItem, true);
         soldierInfoItem.ShowSkillResult(Manager.instace.skillDes[skillID].skillName, addAtk);
@@ -1436,16 +1436,16 @@ public class AllSkill : MonoBehaviour {
         {
             // Each unit gets at most its headroom above 0.2. The actual amount is recorded per
             // unit so the undo matches it: TotalAspd 0.3 with a 0.4 bonus adds 0.1.
-            float _aspd = Manager.instace.soldierInfoItemList[i].TotalAspd - 0.2f;
-            if (_aspd >= aspd)
+            float headroom = Manager.instace.soldierInfoItemList[i].TotalAspd - 0.2f;
+            if (headroom >= aspd)
             {
                 Manager.instace.soldierInfoItemList[i].SkillTempAspd += aspd;
                 aspds.Add(aspd);
             }
             else
             {
-                Manager.instace.soldierInfoItemList[i].SkillTempAspd += _aspd;
-                aspds.Add(_aspd);
+                Manager.instace.soldierInfoItemList[i].SkillTempAspd += headroom;
+                aspds.Add(headroom);
             }
             tempSoldier.Add(Manager.instace.soldierInfoItemList[i]);
         }
@@ -1669,16 +1669,16 @@ public class AllSkill : MonoBehaviour {
         {
             // Same per-unit cap as LovesPraise: at most 0.5, and less when a unit's headroom above
             // 0.2 is smaller. Each amount is recorded for the undo.
-            float _aspd = Manager.instace.soldierInfoItemList[i].TotalAspd - 0.2f;
-            if (_aspd >= tempAspd)
+            float headroom = Manager.instace.soldierInfoItemList[i].TotalAspd - 0.2f;
+            if (headroom >= tempAspd)
             {
                 Manager.instace.soldierInfoItemList[i].SkillTempAspd += tempAspd;
                 Aspds.Add(tempAspd);
             }
             else
             {
-                Manager.instace.soldierInfoItemList[i].SkillTempAspd += _aspd;
-                Aspds.Add(_aspd);
+                Manager.instace.soldierInfoItemList[i].SkillTempAspd += headroom;
+                Aspds.Add(headroom);
             }
             tempList.Add(Manager.instace.soldierInfoItemList[i]);
         }

@@ -119,8 +119,8 @@ public class Boss : MonoBehaviour
         // exist, and asking for id 20 triggers rebirth instead.
         if (isNewBoss && bossID > (Manager.instace.bossData.Length - 2)) //新的boss出界意味着已经击杀过最后一个boss
         {
-            var transmigrationPanel = transform.parent.Find("bossDeathReward").GetComponent<BossDeathReward>();
-            transmigrationPanel.Transmigration();
+            var deathReward = transform.parent.Find("bossDeathReward").GetComponent<BossDeathReward>();
+            deathReward.Transmigration();
             return;
         }
 
@@ -132,12 +132,12 @@ public class Boss : MonoBehaviour
         this.bossID = bossID.ToString();
         bossImage.sprite = Resources.Load("Texture/Boss/boss_" + bossID, typeof(Sprite)) as Sprite;
         bossImage.SetNativeSize();
-        var bossInfoArray = Manager.instace.bossData[bossID + 1];
-        var bossInfoString = bossInfoArray.Split(',');
+        var bossInfoLine = Manager.instace.bossData[bossID + 1];
+        var bossInfoFields = bossInfoLine.Split(',');
         // Row format: "hp,race|race..,value|value..". A boss resisting all six plain races
         // carries a seventh value, the resistance that ResistanceIndex gives combined races.
-        var bossResistanceRaceString = bossInfoString[1].Split('|');
-        var bossResistanceValueString = bossInfoString[2].Split('|');
+        var bossResistanceRaceString = bossInfoFields[1].Split('|');
+        var bossResistanceValueString = bossInfoFields[2].Split('|');
         resistanceRace.Clear();
         resistanceValue.Clear();
         for (sbyte j = 0; j < bossResistanceValueString.Length; j++)
@@ -150,11 +150,11 @@ public class Boss : MonoBehaviour
         {
             // A new boss starts at full HP. Its index and HP are saved at once, so the reward
             // cannot be claimed twice by restarting.
-            _hp = long.Parse(bossInfoString[0]);
+            _hp = long.Parse(bossInfoFields[0]);
             //显示boss抗性
             bossResistancePanel.ReceiveInfo(bossImage.sprite, resistanceRace, resistanceValue, true);
             PlayerPrefs.SetString("boss", this.bossID);
-            PlayerPrefs.SetString("boss_" + this.bossID, bossInfoString[0]);
+            PlayerPrefs.SetString("boss_" + this.bossID, bossInfoFields[0]);
         }
         else
         {

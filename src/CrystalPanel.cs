@@ -290,72 +290,72 @@ public class CrystalPanel : MonoBehaviour
     {
         get
         {
-            int num = (int)(Power_lv * 2 * transmigrationReward * (1 + PowerGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Power_lv * 2 * transmigrationReward * (1 + PowerGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
     public int SpiritProduce
     {
         get
         {
-            int num = (int)(Spirit_lv * 2 * transmigrationReward * (1 + SpiritGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Spirit_lv * 2 * transmigrationReward * (1 + SpiritGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
     public int RealityProduce
     {
         get
         {
-            int num = (int)(Reality_lv * 2 * transmigrationReward * (1 + RealityGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Reality_lv * 2 * transmigrationReward * (1 + RealityGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
     public int SoulProduce
     {
         get
         {
-            int num = (int)(Soul_lv * 2 * transmigrationReward * (1 + SoulGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Soul_lv * 2 * transmigrationReward * (1 + SoulGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
     public int TimeProduce
     {
         get
         {
-            int num = (int)(Time_lv * 2 * transmigrationReward * (1 + TimeGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Time_lv * 2 * transmigrationReward * (1 + TimeGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
     public int SpaceProduce
     {
         get
         {
-            int num = (int)(Space_lv * 2 * transmigrationReward * (1 + SpaceGiftPercent));
-            if (num > LIM.crystalProduceMax)
+            int produce = (int)(Space_lv * 2 * transmigrationReward * (1 + SpaceGiftPercent));
+            if (produce > LIM.crystalProduceMax)
             {
-                num = LIM.crystalProduceMax;
+                produce = LIM.crystalProduceMax;
             }
-            return num;
+            return produce;
         }
     }
 
@@ -930,7 +930,7 @@ public class CrystalPanel : MonoBehaviour
     /// </summary>
     private void UpdateShowExpend()
     {
-        int num = 0;
+        int produce = 0;
         if (curSelectedBtn == powerBtn)
         {
             // The float power is truncated to whole gold. Example: Lv.0 costs exactly 600, and
@@ -940,7 +940,7 @@ public class CrystalPanel : MonoBehaviour
             // power.
             upLvCrystalPrice = 0;
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
-            num = PowerProduce;
+            produce = PowerProduce;
         }
         else if (curSelectedBtn == spiritBtn)
         {
@@ -948,7 +948,7 @@ public class CrystalPanel : MonoBehaviour
             upLvCrystalPrice = (long)(crystalExpend[1] * Mathf.Pow(1.04f, Spirit_lv));
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
             goodsExpendText.text = Manager.instace.NumShow(upLvCrystalPrice.ToString());
-            num = SpiritProduce;
+            produce = SpiritProduce;
         }
         else if (curSelectedBtn == realityBtn)
         {
@@ -956,7 +956,7 @@ public class CrystalPanel : MonoBehaviour
             upLvCrystalPrice = (long)(crystalExpend[2] * Mathf.Pow(1.04f, Reality_lv));
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
             goodsExpendText.text = Manager.instace.NumShow(upLvCrystalPrice.ToString());
-            num = RealityProduce;
+            produce = RealityProduce;
         }
         else if (curSelectedBtn == soulBtn)
         {
@@ -964,7 +964,7 @@ public class CrystalPanel : MonoBehaviour
             upLvCrystalPrice = (long)(crystalExpend[3] * Mathf.Pow(1.04f, Soul_lv));
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
             goodsExpendText.text = Manager.instace.NumShow(upLvCrystalPrice.ToString());
-            num = SoulProduce;
+            produce = SoulProduce;
         }
         else if (curSelectedBtn == timeBtn)
         {
@@ -972,7 +972,7 @@ public class CrystalPanel : MonoBehaviour
             upLvCrystalPrice = (long)(crystalExpend[4] * Mathf.Pow(1.04f, Time_lv));
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
             goodsExpendText.text = Manager.instace.NumShow(upLvCrystalPrice.ToString());
-            num = TimeProduce;
+            produce = TimeProduce;
         }
         else if (curSelectedBtn == spaceBtn)
         {
@@ -980,11 +980,11 @@ public class CrystalPanel : MonoBehaviour
             upLvCrystalPrice = (long)(crystalExpend[5] * Mathf.Pow(1.04f, Space_lv));
             goldExpendText.text = Manager.instace.NumShow(upLvGoldPrice.ToString());
             goodsExpendText.text = Manager.instace.NumShow(upLvCrystalPrice.ToString());
-            num = SpaceProduce;
+            produce = SpaceProduce;
         }
 
         // Exact equality works because the produce getters clamp to exactly 1,000,000.
-        if (num == LIM.crystalProduceMax)
+        if (produce == LIM.crystalProduceMax)
         {
             upBtn.interactable = false;
         }

@@ -78,7 +78,7 @@ public class GemPanel : MonoBehaviour
     /// counter keys use this string, so prices before that read from a shared placeholder key.
     /// </summary>
     string today = DateTime.MinValue.ToShortDateString();
-    bool gemAdTime;
+    bool gemAdTimeStarted;
 
     int min, sec;
     string min_str, sec_str;
@@ -311,11 +311,11 @@ public class GemPanel : MonoBehaviour
     {
         // Runs once per panel lifetime, so reopening the panel does not reload the saved countdown
         // over the one already ticking.
-        if (gemAdTime)
+        if (gemAdTimeStarted)
         {
             return;
         }
-        gemAdTime = true;
+        gemAdTimeStarted = true;
         // Clears any tick already scheduled so the countdown does not drop by two each second.
         CancelInvoke("UpdateAdsRemainingTime");
         if (PlayerPrefs.HasKey("adsRemainingTime"))

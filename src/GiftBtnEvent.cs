@@ -19,26 +19,26 @@ public class GiftBtnEvent : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     private void Awake()
     {
         giftType = transform.parent.parent.GetComponent<GiftType>();
-        string index = transform.parent.name;
+        string parentName = transform.parent.name;
         // The button's action is picked by the first digit found in its parent's name, 0 to 4; any
         // other name gets button 5.
-        if (index.Contains("0"))
+        if (parentName.Contains("0"))
         {
             action = giftType.OnBtn_0_Click;
         }
-        else if (index.Contains("1"))
+        else if (parentName.Contains("1"))
         {
             action = giftType.OnBtn_1_Click;
         }
-        else if (index.Contains("2"))
+        else if (parentName.Contains("2"))
         {
             action = giftType.OnBtn_2_Click;
         }
-        else if (index.Contains("3"))
+        else if (parentName.Contains("3"))
         {
             action = giftType.OnBtn_3_Click;
         }
-        else if (index.Contains("4"))
+        else if (parentName.Contains("4"))
         {
             action = giftType.OnBtn_4_Click;
         }

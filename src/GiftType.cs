@@ -128,7 +128,7 @@ public class GiftType : MonoBehaviour {
     /// This is one point lower than RealGiftLimit for the same rebirth count. At 0 rebirths it is
     /// 99. Atk and GoldRate rows use this limit.
     /// </summary>
-    int Realgiftlimit
+    int RealGiftLimitMinusOne
     {
         get
         {
@@ -151,44 +151,44 @@ public class GiftType : MonoBehaviour {
                 float atkPercent_Ghost = PlayerPrefs.GetFloat("giftAtkPercent_3");
                 float atkPercent_Ancient = PlayerPrefs.GetFloat("giftAtkPercent_4");
                 float atkPercent_Holy = PlayerPrefs.GetFloat("giftAtkPercent_5");
-                // The Atk cap is 0.03 × Realgiftlimit. At 0 rebirths that is 0.03 × 99 = 2.97,
+                // The Atk cap is 0.03 × RealGiftLimitMinusOne. At 0 rebirths that is 0.03 × 99 = 2.97,
                 // which is a 297% bonus.
-                if(atkPercent_Human >= LIM.giftAtkPercent * Realgiftlimit)
+                if(atkPercent_Human >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_0.interactable)
                     {
                         btn_0.interactable = false;
                     }
                 }
-                if(atkPercent_Ogre >= LIM.giftAtkPercent * Realgiftlimit)
+                if(atkPercent_Ogre >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_1.interactable)
                     {
                         btn_1.interactable = false;
                     }
                 }
-                if (atkPercent_Robot >= LIM.giftAtkPercent * Realgiftlimit)
+                if (atkPercent_Robot >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_2.interactable)
                     {
                         btn_2.interactable = false;
                     }
                 }
-                if (atkPercent_Ghost >= LIM.giftAtkPercent * Realgiftlimit)
+                if (atkPercent_Ghost >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_3.interactable)
                     {
                         btn_3.interactable = false;
                     }
                 }
-                if (atkPercent_Ancient >= LIM.giftAtkPercent * Realgiftlimit)
+                if (atkPercent_Ancient >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_4.interactable)
                     {
                         btn_4.interactable = false;
                     }
                 }
-                if (atkPercent_Holy >= LIM.giftAtkPercent * Realgiftlimit)
+                if (atkPercent_Holy >= LIM.giftAtkPercent * RealGiftLimitMinusOne)
                 {
                     if (btn_5.interactable)
                     {
@@ -323,8 +323,8 @@ public class GiftType : MonoBehaviour {
             case Type.GoldRate:
                 // GoldRate uses a single global value, so only row 0 is updated.
                 float goldRate = PlayerPrefs.GetFloat("giftGoldRate");
-                // The cap is 0.005 × Realgiftlimit. At 0 rebirths that is 0.495, shown as 49.5%.
-                if (goldRate >= LIM.giftGoldRate * Realgiftlimit)
+                // The cap is 0.005 × RealGiftLimitMinusOne. At 0 rebirths that is 0.495, shown as 49.5%.
+                if (goldRate >= LIM.giftGoldRate * RealGiftLimitMinusOne)
                 {
                     if (btn_0.interactable)
                     {

@@ -406,21 +406,21 @@ public class Manager : MonoBehaviour {
         // Row 0 of each data file is a header, so the parsed arrays have one entry fewer than the
         // file has lines.
         baseLanguage = null;
-        string se;
+        string langPrefix;
         if (PlayerPrefs.GetString("language") == "Chinese")
         {
             languageType = LanguageType.Chinese;
-            se = "c";
+            langPrefix = "c";
         }
         else
         {
             languageType = LanguageType.English;
-            se = "e";
+            langPrefix = "e";
         }
 
-        baseLanguage = (Resources.Load("Data/" + se + "_base", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
+        baseLanguage = (Resources.Load("Data/" + langPrefix + "_base", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
 
-        string[] tempSkillDes = (Resources.Load("Data/" + se + "_skillDes", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
+        string[] tempSkillDes = (Resources.Load("Data/" + langPrefix + "_skillDes", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
         skillDes = new SkillDes[tempSkillDes.Length - 1];
         for (int i = 1; i < tempSkillDes.Length; i++)
         {
@@ -433,7 +433,7 @@ public class Manager : MonoBehaviour {
             skillDes [i - 1] = newSkillDes;
         }
 
-        soldierName = (Resources.Load("Data/" + se + "_soldierName", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
+        soldierName = (Resources.Load("Data/" + langPrefix + "_soldierName", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
 
         // Base values do not depend on language and load only once. A reload for a new language
         // keeps the array already built.
@@ -464,7 +464,7 @@ public class Manager : MonoBehaviour {
         }
 
         dialog = null;
-        dialog = (Resources.Load("Data/" + se + "_dialog", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
+        dialog = (Resources.Load("Data/" + langPrefix + "_dialog", typeof(TextAsset)) as TextAsset).ToString().Split('\n');
     }
 
     /// <summary>

@@ -126,14 +126,14 @@ public class Slots : MonoBehaviour
 
         if (index == stickSprites.Length - 1)
         {
-            Move1(left, 120, 0.1f);
-            Move2(left_up, 120, 0.1f);
+            MoveLowerReel(left, 120, 0.1f);
+            MoveUpperReel(left_up, 120, 0.1f);
             
-            Move1(middle, 120, 0.1f);
-            Move2(middle_up, 120, 0.1f);
+            MoveLowerReel(middle, 120, 0.1f);
+            MoveUpperReel(middle_up, 120, 0.1f);
             
-            Move1(right, 120, 0.1f);
-            Move2(right_up, 120, 0.1f);
+            MoveLowerReel(right, 120, 0.1f);
+            MoveUpperReel(right_up, 120, 0.1f);
 
             yield break;
         }
@@ -171,7 +171,7 @@ public class Slots : MonoBehaviour
     /// Lower reel loop: slide down by dis, swap in a random sprite, jump above and slide back to 0,
     /// then repeat until the reel's counter drops below zero.
     /// </summary>
-    void Move1(Image image, float dis, float time)
+    void MoveLowerReel(Image image, float dis, float time)
     {
         image.rectTransform.DOAnchorPosY(-dis, time).SetEase(Ease.Linear).onComplete = () =>
         {
@@ -203,7 +203,7 @@ public class Slots : MonoBehaviour
             
             image.rectTransform.anchoredPosition = new Vector2(image.rectTransform.anchoredPosition.x, dis);
 
-            image.rectTransform.DOAnchorPosY(0, time).SetEase(Ease.Linear).onComplete = () => { Move1(image, dis, time); };
+            image.rectTransform.DOAnchorPosY(0, time).SetEase(Ease.Linear).onComplete = () => { MoveLowerReel(image, dis, time); };
         };
     }
 
@@ -211,7 +211,7 @@ public class Slots : MonoBehaviour
     /// Upper reel loop. The cycle where the counter reaches exactly 0 sets the final sprite. The
     /// next completion drives it below zero and stops.
     /// </summary>
-    void Move2(Image image, float dis, float time)
+    void MoveUpperReel(Image image, float dis, float time)
     {
         image.rectTransform.DOAnchorPosY(0, time).SetEase(Ease.Linear).onComplete = () =>
         {
@@ -274,7 +274,7 @@ public class Slots : MonoBehaviour
 
                 image.rectTransform.anchoredPosition = new Vector2(image.rectTransform.anchoredPosition.x, dis);
 
-                Move2(image, dis, time);
+                MoveUpperReel(image, dis, time);
             };
         };
     }

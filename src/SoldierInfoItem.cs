@@ -884,15 +884,15 @@ public class SoldierInfoItem : MonoBehaviour
     /// chosen reward once, as half of (next-level attack + saved skill attack + star attack) or an
     /// interval cut of 30% of Aspd.
     /// </summary>
-    public void UpStarReward(Text atkText, Text aspdText, bool isAtk = true)
+    public void UpStarReward(Text upStarAtkText, Text upStarAspdText, bool isAtk = true)
     {
         for (sbyte i = 0; i < starLightLv.Length; i++)
         {
             if (soldier.lv == starLightLv[i] - 1)
             {
                 long atk = (long)((NextLvAtk + SkillAtk + StarAtk) * LIM.starRewardAtkPercent);
-                atkText.text = "(+" + Manager.instace.NumShow(atk.ToString()) + ")";
-                aspdText.text = "(-" + UpStarAspdAdd() + ")";
+                upStarAtkText.text = "(+" + Manager.instace.NumShow(atk.ToString()) + ")";
+                upStarAspdText.text = "(-" + UpStarAspdAdd() + ")";
                 break;
             }
             else if (soldier.lv == starLightLv[i])
@@ -916,15 +916,15 @@ public class SoldierInfoItem : MonoBehaviour
                     PlayerPrefs.SetString("soldier_" + soldier.id + "_starAtk_" + i, "0");
                 }
 
-                atkText.text = string.Empty;
-                aspdText.text = string.Empty;
+                upStarAtkText.text = string.Empty;
+                upStarAspdText.text = string.Empty;
 
                 break;
             }
             else
             {
-                atkText.text = string.Empty;
-                aspdText.text = string.Empty;
+                upStarAtkText.text = string.Empty;
+                upStarAspdText.text = string.Empty;
             }
         }
     }

@@ -77,12 +77,12 @@ public class Transmigration : MonoBehaviour
 
         // Soldiers bought with currencyType 1 are refunded. The sum of their buyPrice is added to
         // the gem balance below.
-        long soldierGoldPrice = 0;
+        long soldierGemRefund = 0;
         for (int i = 0; i < Manager.instace.soldierInfoItemList.Count; i++)
         {
             if (Manager.instace.soldierBaseValue[Manager.instace.soldierInfoItemList[i].soldier.id].currencyType == 1)
             {
-                soldierGoldPrice += Manager.instace.soldierBaseValue[Manager.instace.soldierInfoItemList[i].soldier.id].buyPrice;
+                soldierGemRefund += Manager.instace.soldierBaseValue[Manager.instace.soldierInfoItemList[i].soldier.id].buyPrice;
             }
         }
 
@@ -135,7 +135,7 @@ public class Transmigration : MonoBehaviour
 
         // "gem" is stored as a string so a long fits, e.g. 5000 gems plus 1200 refunded gives
         // "6200".
-        PlayerPrefs.SetString("gem", (gem + soldierGoldPrice).ToString());
+        PlayerPrefs.SetString("gem", (gem + soldierGemRefund).ToString());
         PlayerPrefs.SetInt("mxb", mxb);
         // The talent-point bonus applies from the second rebirth on. Spent and unspent points are
         // pooled, then multiplied by 1.1, or by 1.2 when isPurchasing is nonzero, and truncated.
